@@ -144,7 +144,7 @@ namespace TelroDor
         /// Looping sounds are treated as music and one-shots as effects, each gated by its own
         /// setting; returns -1 when the matching setting is off.
         /// </summary>
-        public static int PlaySound(string Hierarchy, int id,bool isLoop)
+        public static int PlaySound(string Hierarchy, int id,bool isLoop = false)
         {
             if (isLoop)
             {

@@ -215,7 +215,7 @@ namespace TelroDor
         {
             EnterBtn.enabled = false;
             _onEnterBtn = true;
-            Game.PlaySound("UI", "Common_Click_2");
+            Game.PlaySound("UI", 5);
             GameEntry.Event.Fire(this, OpenInterfaceEventArgs.Create(true));
             GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset(UIFormName.OpenGamePanel), Constant.UIGroupNames.DefaultGroup, true);
             Close(true);
@@ -490,9 +490,9 @@ namespace TelroDor
         private IEnumerator ShowAchieveList()
         {
             if (_unlockAchievements.Count>0)
-                Game.PlaySound("UI", "Common_Reach_Track01",false);
+                Game.PlaySound("UI", 30,false);
             else
-                Game.PlaySound("UI", "Win_Nothing");
+                Game.PlaySound("UI", 31);
             if (_unlockAchievements.Count <= 0)
             {
 

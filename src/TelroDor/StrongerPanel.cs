@@ -1,4 +1,5 @@
 using DG.Tweening;
+using GameFramework.Resource;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

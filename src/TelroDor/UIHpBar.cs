@@ -122,7 +122,7 @@ namespace TelroDor
             Vector3 pos = ev.WorldPos;
             Vector2 spot = RectTransformUtility.WorldToScreenPoint(_mainCamera, pos);
             Vector2 localPos;
-            if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(_rt, spot, UICamera, out localPos)) return;
+            if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(_rt, spot, _UICamere, out localPos)) return;
 
             Color color = Color.white;
             // Crit red overrides yellow for big hits (-35 or lower) and green for heals.

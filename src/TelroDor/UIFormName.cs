@@ -1,0 +1,7 @@
+namespace TelroDor
+{
+    public static class UIFormName
+    {
+        public const string OpenGamePanel = "OpenGamePanel";
+    }
+}
