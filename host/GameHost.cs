@@ -27,17 +27,18 @@ namespace Host
 
         public static string FindAssetRoot()
         {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (dir != null)
+            foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
             {
-                var src = Path.Combine(dir.FullName, "src");
-                if (Directory.Exists(Path.Combine(src, "Assets", "GameMain")))
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    return src;
+                    var src = Path.Combine(dir.FullName, "src");
+                    if (Directory.Exists(Path.Combine(src, "Assets", "GameMain")))
+                    {
+                        return src;
+                    }
                 }
-                dir = dir.Parent;
             }
-            throw new DirectoryNotFoundException("src/Assets/GameMain not found above " + AppContext.BaseDirectory);
+            throw new DirectoryNotFoundException("src/Assets/GameMain not found above " + Directory.GetCurrentDirectory());
         }
 
         public void Boot()
