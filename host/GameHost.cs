@@ -115,21 +115,60 @@ namespace Host
             return float.Parse(s, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The active object at PATH: its first name may sit at any depth, the rest is a child path.</summary>
+        /// <summary>
+        /// The active object at PATH: its first name may sit at any depth, the rest is a child path.
+        /// A segment "Name#N" takes the Nth (from 0) active object of that name, for rows that share one.
+        /// </summary>
         public static GameObject FindActive(string path)
         {
-            var first = path.Split('/')[0];
-            var rest = path.Length > first.Length ? path.Substring(first.Length + 1) : null;
+            var parts = path.Split('/');
+            var first = parts[0];
+            var skip = TakeIndex(ref first);
             foreach (var go in Engine.SceneObjects)
             {
-                if (go.name != first || !go.activeInHierarchy)
+                if (go.name != first || !go.activeInHierarchy || skip-- > 0)
                 {
                     continue;
                 }
-                var t = rest == null ? go.transform : go.transform.Find(rest);
+                var t = go.transform;
+                for (int i = 1; i < parts.Length && t != null; i++)
+                {
+                    t = FindChild(t, parts[i]);
+                }
                 if (t != null && t.gameObject.activeInHierarchy)
                 {
                     return t.gameObject;
+                }
+            }
+            return null;
+        }
+
+        private static int TakeIndex(ref string name)
+        {
+            var mark = name.LastIndexOf('#');
+            int index;
+            if (mark < 0 || !int.TryParse(name.Substring(mark + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index))
+            {
+                return 0;
+            }
+            name = name.Substring(0, mark);
+            return index;
+        }
+
+        private static Transform FindChild(Transform t, string part)
+        {
+            var name = part;
+            var index = TakeIndex(ref name);
+            if (name == part)
+            {
+                return t.Find(part);
+            }
+            for (int i = 0; i < t.childCount; i++)
+            {
+                var child = t.GetChild(i);
+                if (child.name == name && child.gameObject.activeInHierarchy && index-- == 0)
+                {
+                    return child;
                 }
             }
             return null;
@@ -209,7 +248,7 @@ namespace Host
             var text = t.GetComponent<Text>();
             if (text != null)
             {
-                shown.Add("\"" + text.text + "\"");
+                shown.Add("\"" + text.text + "\"" + (text.color.Equals(Color.red) ? " (red)" : ""));
             }
             var button = t.GetComponent<Button>();
             if (button != null)
@@ -230,10 +269,15 @@ namespace Host
             {
                 sb.AppendLine("  " + path + ": " + string.Join(", ", shown));
             }
-            for (int i = 0; i < t.childCount; i++)
+            var active = Enumerable.Range(0, t.childCount).Select(t.GetChild).Where(c => c.gameObject.activeInHierarchy).ToList();
+            var seen = new Dictionary<string, int>();
+            foreach (var child in active)
             {
-                var child = t.GetChild(i);
-                Describe(child, path + "/" + child.name, sb);
+                // Rows that share a name are printed as the "Name#N" a tap takes.
+                int n;
+                seen[child.name] = n = seen.TryGetValue(child.name, out n) ? n + 1 : 0;
+                var shared = active.Count(c => c.name == child.name) > 1;
+                Describe(child, path + "/" + child.name + (shared ? "#" + n : ""), sb);
             }
         }
 
@@ -246,12 +290,29 @@ namespace Host
                 return "world: no battle";
             }
             var player = scene.GetPlayer();
-            var monsters = Engine.SceneObjects.Count(go => go.activeInHierarchy && go.CompareTag("Monster"));
+            var monsters = Engine.SceneObjects.Where(go => go.activeInHierarchy && go.CompareTag("Monster")).ToList();
             var where = player == null || player.GetRoot() == null ? "loading" : string.Format(CultureInfo.InvariantCulture,
-                "at ({0:0.00}, {1:0.00}) hp {2:0.#}/{3:0.#}", player.GetRoot().position.x, player.GetRoot().position.y,
-                player.CurHp, player.GetAttributeFieldValue("MaxHp"));
-            return string.Format(CultureInfo.InvariantCulture, "world: time {0:0.0}s, player {1}, monsters {2}, drops {3}",
-                scene.GameTime, where, monsters, scene.GetAllDropItem().Count);
+                "at ({0:0.00}, {1:0.00}) hp {2:0.#}/{3:0.#} on ground {4}", player.GetRoot().position.x, player.GetRoot().position.y,
+                player.CurHp, player.GetAttributeFieldValue("MaxHp"), Ground(player.GetRoot().position));
+            var nearest = player == null || player.GetRoot() == null || monsters.Count == 0 ? "" : string.Format(CultureInfo.InvariantCulture,
+                " (nearest {0:0.0} away)", monsters.Min(m => Vector3.Distance(m.transform.position, player.GetRoot().position)));
+            return string.Format(CultureInfo.InvariantCulture, "world: time {0:0.0}s, player {1}, monsters {2}{3}, drops {4}",
+                scene.GameTime, where, monsters.Count, nearest, scene.GetAllDropItem().Count);
+        }
+
+        /// <summary>The map tile (a child of the SceneRoot object, 10.24 units square) the player stands on, or "none".</summary>
+        private static string Ground(Vector3 at)
+        {
+            var root = Engine.SceneObjects.FirstOrDefault(go => go.activeInHierarchy && go.CompareTag("SceneRoot"));
+            for (int i = 0; root != null && i < root.transform.childCount; i++)
+            {
+                var tile = root.transform.GetChild(i);
+                if (Math.Abs(at.x - tile.position.x) <= 5.12f && Math.Abs(at.y - tile.position.y) <= 5.12f)
+                {
+                    return tile.name;
+                }
+            }
+            return "none";
         }
     }
 }

@@ -39,7 +39,7 @@ public class FuTouCheck : Check
         // userdata must be a boxed Vector3 holding the launch direction, or the cast throws. The
         // speed is scaled by weapon Speed and the player's Speed attribute.
         speed = baseSpeed * ((Vector3) userdata) * attackObj.weapon.Speed *
-                player.GetAttributeFieldValue("Speed"); //从左往右 往上顶飞抛出
+                player.GetAttributeFieldValue("BulletSpeed"); //从左往右 往上顶飞抛出
         collider2D.enabled = true;
     }
 

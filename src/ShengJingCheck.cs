@@ -36,7 +36,7 @@ public class ShengJingCheck : Check
 
         // The angular speed is speed × 100 degrees per second. Example: at a speed of 1.8 a lap
         // takes 2 s.
-        speed = baseSpeed * attackObj.weapon.Speed * player.GetAttributeFieldValue("Speed");
+        speed = baseSpeed * attackObj.weapon.Speed * player.GetAttributeFieldValue("BulletSpeed");
 
         radius = baseRadius * attackObj.weapon.Area * player.GetAttributeFieldValue("Area");
 

@@ -31,7 +31,7 @@ public class ShiZiJiaCheck : Check
         // userdata must be a boxed Vector3 direction; it is normalised, so only its direction
         // counts.
         Vector3 dir = ((Vector3)userdata).normalized;
-        speed = baseSpeed * dir * attackObj.weapon.Speed * player.GetAttributeFieldValue("Speed");
+        speed = baseSpeed * dir * attackObj.weapon.Speed * player.GetAttributeFieldValue("BulletSpeed");
         // Acceleration always points opposite to the launch direction, which makes the projectile
         // decelerate and then come back.
         v = -dir;

@@ -36,7 +36,7 @@ public class ZhuiZongQiCheck : Check
         dir = ((Vector3)userdata).normalized;
         collider2D.enabled = true;
 
-        speed = baseSpeed * attackObj.weapon.Speed * player.GetAttributeFieldValue("Speed");
+        speed = baseSpeed * attackObj.weapon.Speed * player.GetAttributeFieldValue("BulletSpeed");
         // Here the Duration attribute is added rather than multiplied, e.g. 2 plus 1 gives 3
         // seconds.
         duration = attackObj.weapon.Duration + player.GetAttributeFieldValue("Duration");

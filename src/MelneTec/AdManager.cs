@@ -59,6 +59,9 @@ namespace MelneTec
             DontDestroyOnLoad(gameObject);
 
             _params = new Dictionary<string, string>();
+
+            Application.logMessageReceived += OnLogMessageReceived;
+            AppDomain.CurrentDomain.UnhandledException += OnUncaughtExceptionHandler;
         }
 
         #endregion

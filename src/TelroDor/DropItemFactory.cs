@@ -100,7 +100,7 @@ namespace TelroDor
         /// </summary>
         private static int GetTools(Dictionary<int, bool> rewards)
         {
-            float lucky = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame().GetScene().GetPlayer().GetAttributeFieldValue("Lucky");
+            float lucky = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame().GetScene().GetPlayer().GetAttributeFieldValue("Luck");
             var db = GameEntry.DataTable.GetDataTable<TBItemBase>();
             List<DropData> ranges = new List<DropData>();
             foreach (var pair in rewards)

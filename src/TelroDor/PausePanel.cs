@@ -75,6 +75,8 @@ namespace TelroDor
 
             QuitBtn.onClick.AddListener(OnClickQuit);
             ContinueBtn.onClick.AddListener(OnClickContinue);
+            MusicBtn.onClick.AddListener(OnClickMusic);
+            EffectBtn.onClick.AddListener(OnClickEffect);
             // Creates the list again, which leaves it empty just as the earlier line did.
             _skills = new List<SkillShow>();
         }
@@ -476,6 +478,7 @@ namespace TelroDor
             {
                 LoadContent content = new LoadContent();
                 content.Node = node;
+                content.Name = resourceName;
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUIAtlas(loadPath), _loadAssetCallbacks, content);
             }
         }

@@ -430,7 +430,7 @@ namespace TelroDor
             string _playerWeapon = JsonConvert.SerializeObject(NowGameData.Instance.GetPlayerWeapon());
             string _playerequipment = JsonConvert.SerializeObject(NowGameData.Instance.GetPlayerEquip());
 
-            MelneTec.AdManager.Instance.SendUnlockAchievementEvent(_playerAchievements, NowGameData.Instance.GoldNum, NowGameData.Instance.Level, _game.GetScene().GameTime, NowGameData.Instance.KillNum, _game.PlayerId, _game.HardIndex, _playerWeapon, _playerequipment);
+            MelneTec.AdManager.Instance.SendUnlockAchievementEvent(_playerAchievements, NowGameData.Instance.GoldNum, NowGameData.Instance.Level, _game.GetScene().GameTime, NowGameData.Instance.KillNum, _game.PlayerId, _game.SceneId, _playerWeapon, _playerequipment);
         }
         /// <summary>
         /// 添加成就，将成就RewardID区分类型进行记录

@@ -163,10 +163,14 @@ namespace UnityEngine
             float wb = rb != null ? rb.InverseMass : 0f;
             if (wa + wb == 0f)
             {
-                wa = ra != null ? 1f : 0f;
-                wb = rb != null ? 1f : 0f;
+                wa = ra != null && !ra.isKinematic ? 1f : 0f;
+                wb = rb != null && !rb.isKinematic ? 1f : 0f;
             }
             float total = wa + wb;
+            if (total == 0f)
+            {
+                return;
+            }
             if (ra != null && wa > 0f)
             {
                 ra.Shift(normal * (-depth * wa / total));

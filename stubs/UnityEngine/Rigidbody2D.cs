@@ -21,6 +21,8 @@ namespace UnityEngine
         internal Vector2 MoveTarget;
         internal bool HasMoveTarget;
         internal bool Asleep;
+        // A kinematic body (set in an asset file) moves only where it is put: forces and other bodies do not push it.
+        internal bool isKinematic;
 
         public Rigidbody2D()
         {
@@ -68,7 +70,7 @@ namespace UnityEngine
 
         internal float InverseMass
         {
-            get { return mass > 0f ? 1f / mass : 0f; }
+            get { return mass > 0f && !isKinematic ? 1f / mass : 0f; }
         }
 
         internal void Integrate(float dt)
