@@ -101,7 +101,6 @@ namespace Tests
             EndTests.PlayUntil(host, "GameOverPanel");
             AndroidActivity.RewardReady = true;
             EndTests.Do(host, "tap GameOverPanel/VideoBtn");
-            EndTests.Do(host, "wait 0.2");
             Assert.Null(GameHost.FindActive("GameOverPanel"));
             Assert.Equal(EndTests.Hero.GetAttributeFieldValue("MaxHp") / 2, EndTests.Hero.CurHp);
             Assert.False(EndTests.TheGame.IsPause);

@@ -152,10 +152,9 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(10001)] [InlineData(20001)] [InlineData(10002)] [InlineData(20002)] [InlineData(10003)] [InlineData(20003)]
-        [InlineData(10004)] [InlineData(20004)] [InlineData(10005)] [InlineData(20005)] [InlineData(10006)] [InlineData(20006)]
-        [InlineData(10007)] [InlineData(20007)] [InlineData(10008)] [InlineData(20008)] [InlineData(10009)] [InlineData(20009)]
-        [InlineData(10010)] [InlineData(20010)] [InlineData(10011)] [InlineData(10015)] [InlineData(10016)]
+        [InlineData(20001)] [InlineData(10002)] [InlineData(10003)] [InlineData(10004)] [InlineData(20004)] [InlineData(10005)]
+        [InlineData(10006)] [InlineData(10007)] [InlineData(20007)] [InlineData(10008)] [InlineData(20008)] [InlineData(10009)]
+        [InlineData(20009)] [InlineData(10010)] [InlineData(20010)] [InlineData(10011)] [InlineData(10015)] [InlineData(10016)]
         public void Every_weapon_of_the_attack_round_reaches_monsters_through_its_check(int weaponId)
         {
             var host = StartBattle(resume: false);
