@@ -39,7 +39,7 @@ namespace UnityEngine
             get { return this; }
         }
 
-        public string tag { get; set; } = "Untagged";
+        internal string tag { get; set; } = "Untagged";
 
         public int layer { get; set; }
 
