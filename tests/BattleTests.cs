@@ -7,6 +7,7 @@ using TelroDor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
@@ -15,56 +16,9 @@ namespace Tests
     /// </summary>
     public class BattleTests
     {
-        public BattleTests()
-        {
-            // Built elsewhere (--artifacts-path), the host still finds src/Assets from the repository folder.
-            System.IO.Directory.SetCurrentDirectory(System.IO.Path.GetFullPath(System.IO.Path.Combine(SourceFolder(), "..")));
-        }
-
-        private static string SourceFolder([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-        {
-            return System.IO.Path.GetDirectoryName(file);
-        }
-
-        private static Game TheGame
-        {
-            get { return ((ProcedureMain)TelroDor.GameEntry.Procedure.CurrentProcedure).GetGame(); }
-        }
-
         private static TelroDor.Scene TheScene
         {
             get { return TheGame.GetScene(); }
-        }
-
-        private static Player Hero
-        {
-            get { return TheScene.GetPlayer(); }
-        }
-
-        /// <summary>Menu -> role -> map (row index, or the first) -> EnterBtn, then 1 s: the gear panel is up, the battle paused.</summary>
-        private static GameHost EnterBattle(GameHost host = null, int mapRow = -1, bool harder = false)
-        {
-            host = host ?? TestGame.Start();
-            Run(host, "tap OpenGamePanel/StartBtn");
-            Run(host, "wait 0.5");
-            Run(host, "tap SelectRolePanel/EnterBtn");
-            Run(host, "wait 0.5");
-            if (mapRow >= 0)
-            {
-                Run(host, "tap SelectMapPanel/Content/Item(Clone)#" + mapRow);
-            }
-            if (harder)
-            {
-                Run(host, "tap SelectMapPanel/RightBtn");
-            }
-            Run(host, "tap SelectMapPanel/EnterBtn");
-            Run(host, "wait 1");
-            return host;
-        }
-
-        private static void Run(GameHost host, string command)
-        {
-            Assert.Equal("", host.Run(command));
         }
 
         private static List<Monster> Monsters(Func<Monster, bool> which = null)
@@ -95,8 +49,8 @@ namespace Tests
             Assert.True(TheGame.IsPause);
             Assert.Null(GameHost.FindActive("SelectMapPanel"));
 
-            Run(host, "tap GetToolPanel/NoVideoBtn");
-            Run(host, "wait 0.5");
+            Do(host, "tap GetToolPanel/NoVideoBtn");
+            Do(host, "wait 0.5");
             // Stage row 31 of "s4" (the graveyard's hard design): 4 of monster 10102, HP 15 x MobMaxHP 2.
             var spawned = Monsters(m => m.StageInfoId == 31);
             Assert.Equal(4, spawned.Count);
@@ -110,11 +64,11 @@ namespace Tests
         public void Loading_bar_closes_when_the_hud_opens_and_the_backdrop_hides()
         {
             var host = TestGame.Start();
-            Run(host, "tap OpenGamePanel/StartBtn");
-            Run(host, "wait 0.5");
-            Run(host, "tap SelectRolePanel/EnterBtn");
-            Run(host, "wait 0.5");
-            Run(host, "tap SelectMapPanel/EnterBtn");
+            Do(host, "tap OpenGamePanel/StartBtn");
+            Do(host, "wait 0.5");
+            Do(host, "tap SelectRolePanel/EnterBtn");
+            Do(host, "wait 0.5");
+            Do(host, "tap SelectMapPanel/EnterBtn");
 
             var bar = TestGame.Find<Slider>("UILoading/TheSlider");
             Assert.NotNull(bar);
@@ -122,11 +76,11 @@ namespace Tests
             Assert.NotNull(GameHost.FindActive("OpenInterfaceBgPanel/Bg"));
             Assert.Null(GameHost.FindActive("UIMain"));
 
-            Run(host, "wait 0.4");
+            Do(host, "wait 0.4");
             Assert.NotNull(GameHost.FindActive("UIMain"));
             Assert.NotNull(GameHost.FindActive("UILoading"));
 
-            Run(host, "wait 0.5");
+            Do(host, "wait 0.5");
             Assert.Null(GameHost.FindActive("UILoading"));
             Assert.Null(GameHost.FindActive("OpenInterfaceBgPanel/Bg"));
             Assert.Null(GameHost.FindActive("SelectMapPanel"));
@@ -139,18 +93,18 @@ namespace Tests
         public void Gear_panel_without_an_ad_asks_for_one_and_no_thanks_resumes_the_battle()
         {
             var host = EnterBattle();
-            Run(host, "tap GetToolPanel/VideoBtn");
+            Do(host, "tap GetToolPanel/VideoBtn");
             Assert.Contains("callJava(LoadRewardAd, 0)", AndroidActivity.Calls);
-            Run(host, "wait 1");
+            Do(host, "wait 1");
             Assert.NotNull(GameHost.FindActive("GetToolPanel"));
             Assert.True(TheGame.IsPause);
             Assert.Equal(0f, TheScene.GameTime);
             Assert.Empty(Monsters());
 
-            Run(host, "tap GetToolPanel/NoVideoBtn");
+            Do(host, "tap GetToolPanel/NoVideoBtn");
             Assert.Null(GameHost.FindActive("GetToolPanel"));
             Assert.False(TheGame.IsPause);
-            Run(host, "wait 1");
+            Do(host, "wait 1");
             Assert.True(TheScene.GameTime > 0.9f);
             Assert.NotEmpty(Monsters());
             Assert.Empty(NowGameData.Instance.GetPlayerEquip());
@@ -162,8 +116,8 @@ namespace Tests
         {
             var host = EnterBattle();
             AndroidActivity.RewardReady = true;
-            Run(host, "tap GetToolPanel/VideoBtn");
-            Run(host, "wait 0.2");
+            Do(host, "tap GetToolPanel/VideoBtn");
+            Do(host, "wait 0.2");
 
             Assert.Contains("callJava(ShowRewardVideoAd, 10011)", AndroidActivity.Calls);
             Assert.Null(GameHost.FindActive("GetToolPanel"));
@@ -179,22 +133,22 @@ namespace Tests
         public void Stick_moves_the_hero_at_his_speed_the_tiles_follow_and_the_hud_counts()
         {
             var host = EnterBattle();
-            Run(host, "tap GetToolPanel/NoVideoBtn");
+            Do(host, "tap GetToolPanel/NoVideoBtn");
             Assert.Equal(2f, Hero.GetAttributeFieldValue("MoveSpeed"));
 
             float t0 = TheScene.GameTime;
-            Run(host, "stick 3 4");
-            Run(host, "wait 1");
-            Run(host, "stick 0 0");
-            Run(host, "wait 0.5");
+            Do(host, "stick 3 4");
+            Do(host, "wait 1");
+            Do(host, "stick 0 0");
+            Do(host, "wait 0.5");
             float moved = 2f * (TheScene.GameTime - 0.5f - t0);
             Assert.Equal(0.6f * moved, Hero.GetRoot().position.x, 1);
             Assert.Equal(0.8f * moved, Hero.GetRoot().position.y, 1);
 
             // Past x = 10.24 the column of tiles on the left is moved to the right.
-            Run(host, "stick 1 0");
-            Run(host, "wait 5.5");
-            Run(host, "stick 0 0");
+            Do(host, "stick 1 0");
+            Do(host, "wait 5.5");
+            Do(host, "stick 0 0");
             var x = Hero.GetRoot().position.x;
             Assert.True(x > 10.24f, "hero at " + x);
             var root = GameObject.FindGameObjectWithTag("SceneRoot").transform;
@@ -204,7 +158,7 @@ namespace Tests
             Assert.Equal(9, root.childCount);
             Assert.Contains("on ground Map1_0", host.Screen());
 
-            Run(host, "wait 1.1");
+            Do(host, "wait 1.1");
             // The clock is copied once a second.
             Assert.Contains(TestGame.Find<Text>("UIMain/Top/GameTimeText").text,
                 new[] { TimeUtils.FormatTime(TheScene.GameTime), TimeUtils.FormatTime(TheScene.GameTime - 1f) });
@@ -228,7 +182,7 @@ namespace Tests
                 Assert.True(table.ParseData(line));
             }
             EnterBattle(host);
-            Run(host, "tap GetToolPanel/NoVideoBtn");
+            Do(host, "tap GetToolPanel/NoVideoBtn");
             return host;
         }
 
@@ -237,7 +191,7 @@ namespace Tests
         {
             for (int i = 0; i < 300 && Monsters(m => m.StageInfoId == row).Count == 0; i++)
             {
-                Run(host, "wait 0.03");
+                Do(host, "wait 0.03");
             }
             return Monsters(m => m.StageInfoId == row);
         }
@@ -252,7 +206,7 @@ namespace Tests
                 "903 s1 0 1800 10104 3 60000 1 1 1.5 1 8 9 0",
                 "904 s1 0 1800 10107 9 60000 1 1 1 1 6 7 0",
                 "902 s1 1 1800 10105 4 1000 6 6 1 1 5 6 20");
-            Run(host, "wait 0.1");
+            Do(host, "wait 0.1");
 
             // Row 1 of s1 (target 1): 2 of monster 10101, 8 to 12 away, chasing at 1.2.
             var chasers = Monsters(m => m.StageInfoId == 1);
@@ -269,7 +223,7 @@ namespace Tests
             var big0 = Distance(big);
             var brazier0 = brazier.GetRoot().position;
             var swarm0 = swarm.Select(m => m.GetRoot().position).ToList();
-            Run(host, "wait 0.5");
+            Do(host, "wait 0.5");
             Assert.All(chasers.Select((m, i) => d0[i] - Distance(m)), d => Assert.InRange(d, 0.5f, 0.7f));
             Assert.InRange(big0 - Distance(big), 0.3f, 0.5f);
             Assert.Equal(brazier0, brazier.GetRoot().position);
@@ -287,7 +241,7 @@ namespace Tests
             var angles = ring.Select(m => Math.Atan2(m.GetRoot().position.y - hero.y, m.GetRoot().position.x - hero.x) * 180 / Math.PI)
                 .Select(a => (a + 360) % 360).OrderBy(a => a).ToList();
             Assert.All(angles.Zip(angles.Skip(1), (a, b) => b - a), gap => Assert.Equal(60, gap, 1));
-            Run(host, "wait 0.5");
+            Do(host, "wait 0.5");
             Assert.All(ring, m => Assert.True(Vector3.Distance(m.GetRoot().position, hero) < 4.8f));
         }
 
@@ -295,9 +249,9 @@ namespace Tests
         public void A_row_spawns_nothing_before_its_start()
         {
             var host = BattleWith("911 s1 3 1800 10101 9 1000 1 10 1 1 6 8 0");
-            Run(host, "wait 2.8");
+            Do(host, "wait 2.8");
             Assert.Empty(Monsters(m => m.StageInfoId == 911));
-            Run(host, "wait 0.4");
+            Do(host, "wait 0.4");
             Assert.Single(Monsters(m => m.StageInfoId == 911));
         }
 
@@ -305,10 +259,10 @@ namespace Tests
         public void A_row_stops_spawning_at_its_end()
         {
             var host = BattleWith("912 s1 0 2 10101 9 1000 1 10 1 1 6 8 0");
-            Run(host, "wait 3.5");
+            Do(host, "wait 3.5");
             int atEnd = Monsters(m => m.StageInfoId == 912).Count;
             Assert.InRange(atEnd, 2, 3);
-            Run(host, "wait 3");
+            Do(host, "wait 3");
             Assert.Equal(atEnd, Monsters(m => m.StageInfoId == 912).Count);
         }
 
@@ -316,7 +270,7 @@ namespace Tests
         public void A_row_with_chance_0_never_spawns()
         {
             var host = BattleWith("913 s1 0 1800 10101 9 1000 3 10 1 0 6 8 0");
-            Run(host, "wait 3.5");
+            Do(host, "wait 3.5");
             Assert.Empty(Monsters(m => m.StageInfoId == 913));
             Assert.NotEmpty(Monsters(m => m.StageInfoId == 1));
         }
@@ -326,11 +280,11 @@ namespace Tests
         {
             // Batches of 2 with at most 3 alive: 2, then 4 (2 < 3 lets a whole batch in), then no more.
             var host = BattleWith("914 s1 0 1800 10101 9 1000 2 3 1 1 6 8 0");
-            Run(host, "wait 0.5");
+            Do(host, "wait 0.5");
             Assert.Equal(2, Monsters(m => m.StageInfoId == 914).Count);
-            Run(host, "wait 1");
+            Do(host, "wait 1");
             Assert.Equal(4, Monsters(m => m.StageInfoId == 914).Count);
-            Run(host, "wait 2");
+            Do(host, "wait 2");
             Assert.Equal(4, Monsters(m => m.StageInfoId == 914).Count);
         }
 
@@ -353,14 +307,14 @@ namespace Tests
             // A bought talent: recovery +0.5 a second.
             Global.Instance.AddPlayerTalent(4, 5);
             EnterBattle(host);
-            Run(host, "tap GetToolPanel/NoVideoBtn");
+            Do(host, "tap GetToolPanel/NoVideoBtn");
             Assert.Equal(0.5f, Hero.GetAttributeFieldValue("Recovery"));
             Assert.Equal(1f, Hero.GetAttributeFieldValue("Armor"));
 
             var hp = new List<float>();
             for (int i = 0; i < 30 * 15 && (hp.Count == 0 || hp.Min() == 120f || hp.Count < hp.IndexOf(hp.Min()) + 60); i++)
             {
-                Run(host, "wait 0.03");
+                Do(host, "wait 0.03");
                 hp.Add(Hero.CurHp);
             }
             // Only monster 10101 (damage 5) is out in the first 15 s: each touch costs 5 - 1 armour
@@ -377,7 +331,7 @@ namespace Tests
             }
 
             // The bar under the hero shows the HP of 0.2 s ago at most.
-            Run(host, "wait 0.03");
+            Do(host, "wait 0.03");
             var text = TestGame.Find<Text>("UIHpBar/HpSlider/HpText").text;
             var shown = float.Parse(text.Split(':')[0], CultureInfo.InvariantCulture);
             Assert.Equal("120", text.Split(':')[1]);

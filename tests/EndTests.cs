@@ -7,6 +7,7 @@ using TelroDor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
@@ -16,27 +17,6 @@ namespace Tests
     /// </summary>
     public class EndTests
     {
-        public EndTests()
-        {
-            // Built elsewhere (--artifacts-path), the host still finds src/Assets from the repository folder.
-            Directory.SetCurrentDirectory(Path.GetFullPath(Path.Combine(SourceFolder(), "..")));
-        }
-
-        private static string SourceFolder([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-        {
-            return Path.GetDirectoryName(file);
-        }
-
-        internal static Game TheGame
-        {
-            get { return ((ProcedureMain)TelroDor.GameEntry.Procedure.CurrentProcedure).GetGame(); }
-        }
-
-        internal static Player Hero
-        {
-            get { return TheGame.GetScene().GetPlayer(); }
-        }
-
         internal static NowGameData Run
         {
             get { return NowGameData.Instance; }
@@ -48,21 +28,10 @@ namespace Tests
                 .Any(s => s.AssetName.Contains(asset));
         }
 
-        internal static void Do(GameHost host, string command)
-        {
-            Assert.Equal("", host.Run(command));
-        }
-
         /// <summary>Menu -> role -> map -> EnterBtn -> no gear: the battle runs.</summary>
         internal static GameHost Battle(string save = null)
         {
-            var host = TestGame.Start(save);
-            Do(host, "tap OpenGamePanel/StartBtn");
-            Do(host, "wait 0.5");
-            Do(host, "tap SelectRolePanel/EnterBtn");
-            Do(host, "wait 0.5");
-            Do(host, "tap SelectMapPanel/EnterBtn");
-            Do(host, "wait 1");
+            var host = EnterBattle(Start(save));
             Do(host, "tap GetToolPanel/NoVideoBtn");
             Do(host, "wait 1");
             return host;

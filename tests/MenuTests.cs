@@ -27,11 +27,6 @@ namespace Tests
             return TestGame.Find<Text>(path).text;
         }
 
-        private static Game TheGame()
-        {
-            return ((ProcedureMain)TelroDor.GameEntry.Procedure.CurrentProcedure).GetGame();
-        }
-
         [Fact]
         public void Select_role_lists_every_character_enter_sets_the_player_and_close_returns()
         {
@@ -53,7 +48,7 @@ namespace Tests
             host.Run("wait 0.3");
             host.Run("tap OpenGamePanel/StartBtn");
             host.Run("tap SelectRolePanel/EnterBtn");
-            Assert.Equal(10001, TheGame().PlayerId);
+            Assert.Equal(10001, TestGame.TheGame.PlayerId);
             Assert.NotNull(GameHost.FindActive("SelectMapPanel"));
         }
 
@@ -80,7 +75,7 @@ namespace Tests
             host.Run("tap OpenGamePanel/StartBtn");
             host.Run("tap " + Role + "1");
             host.Run("tap SelectRolePanel/EnterBtn");
-            Assert.Equal(10002, TheGame().PlayerId);
+            Assert.Equal(10002, TestGame.TheGame.PlayerId);
         }
 
         [Fact]

@@ -5,23 +5,13 @@ using TelroDor;
 using MelneTec;
 using UnityEngine;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
     /// <summary>Jobs 23-26: what the game sends to the Android activity stand-in.</summary>
     public class PlatformTests
     {
-        public PlatformTests()
-        {
-            // Built elsewhere (--artifacts-path), the host still finds src/Assets from the repository folder.
-            System.IO.Directory.SetCurrentDirectory(System.IO.Path.GetFullPath(System.IO.Path.Combine(SourceFolder(), "..")));
-        }
-
-        private static string SourceFolder([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-        {
-            return System.IO.Path.GetDirectoryName(file);
-        }
-
         [Fact]
         public void Rewarded_ad_loads_when_not_ready_and_rewards_only_on_AdSuccess_when_ready()
         {
@@ -45,16 +35,10 @@ namespace Tests
         [Fact]
         public void Start_gear_ad_gives_equipment_50009()
         {
-            var host = TestGame.Start();
-            EndTests.Do(host, "tap OpenGamePanel/StartBtn");
-            EndTests.Do(host, "wait 0.5");
-            EndTests.Do(host, "tap SelectRolePanel/EnterBtn");
-            EndTests.Do(host, "wait 0.5");
-            EndTests.Do(host, "tap SelectMapPanel/EnterBtn");
-            EndTests.Do(host, "wait 1");
+            var host = EnterBattle();
             AndroidActivity.RewardReady = true;
-            EndTests.Do(host, "tap GetToolPanel/VideoBtn");
-            EndTests.Do(host, "wait 0.5");
+            Do(host, "tap GetToolPanel/VideoBtn");
+            Do(host, "wait 0.5");
             Assert.Null(GameHost.FindActive("GetToolPanel"));
             Assert.Equal(1, NowGameData.Instance.GetPlayerEquip()[50009]);
             Assert.Contains("SendAdEvent({\"adPoint\":\"Enhance\",\"eventId\":\"AdSuccess\"})", AndroidActivity.Calls);
@@ -64,12 +48,12 @@ namespace Tests
         public void Level_up_ad_rerolls_the_cards_once()
         {
             var host = EndTests.Battle();
-            EndTests.Do(host, "tap UIMain/Test/TestBtn");
-            EndTests.Do(host, "wait 1");
+            Do(host, "tap UIMain/Test/TestBtn");
+            Do(host, "wait 1");
             Assert.NotNull(GameHost.FindActive("LevelUpPanel/VideoBtn"));
             AndroidActivity.RewardReady = true;
-            EndTests.Do(host, "tap LevelUpPanel/VideoBtn");
-            EndTests.Do(host, "wait 0.2");
+            Do(host, "tap LevelUpPanel/VideoBtn");
+            Do(host, "wait 0.2");
             Assert.Null(GameHost.FindActive("LevelUpPanel/VideoBtn"));
             Assert.NotNull(GameHost.FindActive("LevelUpPanel/ItemContent/Item(Clone)"));
             Assert.Contains("SendAdEvent({\"adPoint\":\"GetNext\",\"eventId\":\"AdSuccess\"})", AndroidActivity.Calls);
@@ -79,11 +63,11 @@ namespace Tests
         public void Chest_ad_raises_three_rewards_to_five()
         {
             var host = EndTests.Battle();
-            EndTests.Do(host, "tap UIMain/Test/BoxBtn");
-            EndTests.Do(host, "wait 0.2");
+            Do(host, "tap UIMain/Test/BoxBtn");
+            Do(host, "wait 0.2");
             AndroidActivity.RewardReady = true;
-            EndTests.Do(host, "tap BoxPanel/Bg1/VideoBtn");
-            EndTests.Do(host, "wait 0.2");
+            Do(host, "tap BoxPanel/Bg1/VideoBtn");
+            Do(host, "wait 0.2");
             var rewards = GameHost.FindActive("BoxPanel/Bg2/ADDCountContent");
             int shown = 0;
             for (int i = 0; i < rewards.transform.childCount; i++)
@@ -100,10 +84,10 @@ namespace Tests
             var host = EndTests.Battle();
             EndTests.PlayUntil(host, "GameOverPanel");
             AndroidActivity.RewardReady = true;
-            EndTests.Do(host, "tap GameOverPanel/VideoBtn");
+            Do(host, "tap GameOverPanel/VideoBtn");
             Assert.Null(GameHost.FindActive("GameOverPanel"));
-            Assert.Equal(EndTests.Hero.GetAttributeFieldValue("MaxHp") / 2, EndTests.Hero.CurHp);
-            Assert.False(EndTests.TheGame.IsPause);
+            Assert.Equal(Hero.GetAttributeFieldValue("MaxHp") / 2, Hero.CurHp);
+            Assert.False(TheGame.IsPause);
             Assert.Contains(AndroidActivity.Calls, c => c.Contains("\"eventId\":\"PlayerRevive\""));
 
             EndTests.PlayUntil(host, "SettlePanel");

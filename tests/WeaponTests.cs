@@ -6,51 +6,22 @@ using TelroDor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
     /// <summary>Weapons, drops, level-up, chest and the HUD test buttons (jobs 13, 15, 16, 17, 22) in a battle started by taps.</summary>
     public class WeaponTests
     {
-        public WeaponTests()
-        {
-            // Built elsewhere (--artifacts-path), the host still finds src/Assets from the repository folder.
-            System.IO.Directory.SetCurrentDirectory(System.IO.Path.GetFullPath(System.IO.Path.Combine(SourceFolder(), "..")));
-        }
-
-        private static string SourceFolder([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-        {
-            return System.IO.Path.GetDirectoryName(file);
-        }
-
-        private static Game Game
-        {
-            get { return ((ProcedureMain)TelroDor.GameEntry.Procedure.CurrentProcedure).GetGame(); }
-        }
-
-        private static Player Hero
-        {
-            get { return Game.GetScene().GetPlayer(); }
-        }
-
         // Menu -> role -> map (optionally one difficulty up) -> gear panel; "give up" resumes the battle.
         private static GameHost StartBattle(bool resume = true, bool harder = false)
         {
-            var host = TestGame.Start();
+            var host = Start();
             if (harder)
             {
                 Global.Instance.AddSceneDifficulities(10001, 1);
             }
-            host.Run("tap OpenGamePanel/StartBtn");
-            host.Run("wait 0.3");
-            host.Run("tap SelectRolePanel/EnterBtn");
-            host.Run("wait 0.3");
-            if (harder)
-            {
-                host.Run("tap SelectMapPanel/RightBtn");
-            }
-            host.Run("tap SelectMapPanel/EnterBtn");
-            host.Run("wait 2");
+            EnterBattle(host, harder: harder);
             Assert.NotNull(GameHost.FindActive("GetToolPanel"));
             if (resume)
             {
@@ -81,7 +52,7 @@ namespace Tests
         // A drop the way the HUD's AddBox makes one: from the scene's pool for that item, then InitData.
         private static DropItem Drop(int tid, Vector3 offset, float value = 1)
         {
-            var item = Game.GetScene().GetDropItem()[tid].Spawn().GetOrAddComponent<DropItem>();
+            var item = TheGame.GetScene().GetDropItem()[tid].Spawn().GetOrAddComponent<DropItem>();
             item.enabled = true;
             item.Tid = tid;
             item.StartPos = Hero.GetRoot().position + offset;
@@ -148,7 +119,7 @@ namespace Tests
             Assert.NotEmpty(hits);
             Assert.All(hits, d => Assert.Contains(d, new[] { 10, 20 }));
             Assert.Equal(NowGameData.Instance.KillNum.ToString(), Text("UIMain/Top/KillText"));
-            Assert.True(Game.GetScene().GetAllDropItem().Count + Global.Instance.GetDropsList().Count > 0);
+            Assert.True(TheGame.GetScene().GetAllDropItem().Count + Global.Instance.GetDropsList().Count > 0);
         }
 
         [Theory]
@@ -195,7 +166,7 @@ namespace Tests
         {
             // Difficulty 1 of map 10001 gives monsters 1 armour; Luck 21 makes every hit a crit (0.05 x 21 >= 1).
             var host = StartBattle(resume: false, harder: true);
-            Assert.Equal(1, Game.HardIndex);
+            Assert.Equal(1, TheGame.HardIndex);
             Hero.SetEquipmentAttribute("Luck", 20);
             Hero.SetEquipmentAttribute("Power", 0.5f);
             var hits = MonsterHits();
@@ -250,7 +221,7 @@ namespace Tests
                 Drop(60001, new Vector3(3 + i, -3));
             }
             Drop(60010, new Vector3(0.3f, 0));
-            Assert.True(RunUntil(host, () => Game.GetScene().GetAllDropItem().All(d => d.ItemClass != "AddXP"), 5));
+            Assert.True(RunUntil(host, () => TheGame.GetScene().GetAllDropItem().All(d => d.ItemClass != "AddXP"), 5));
             host.Run("wait 0.5");
             Assert.Equal(80f, TestGame.Find<Slider>("UIMain/Top/ExpSlider").value, 1);
             Hero.SetEquipmentAttribute("Growth", -1);
@@ -291,7 +262,7 @@ namespace Tests
                 DropItemFactory.CreateDropItem(1, far);
             }
             // Table 2 (chance 0.02) holds other ids, so table 1 gave exactly one of these per kill.
-            var drops = Game.GetScene().GetAllDropItem().Where(d => d.Tid == 60001 || d.Tid == 60004 || d.Tid == 60006).ToList();
+            var drops = TheGame.GetScene().GetAllDropItem().Where(d => d.Tid == 60001 || d.Tid == 60004 || d.Tid == 60006).ToList();
             Assert.Equal(200, drops.Count);
             Assert.InRange(drops.Count(d => d.Tid == 60004), 120, 190);
         }
@@ -302,7 +273,7 @@ namespace Tests
             var host = StartBattle();
             Assert.True(RunUntil(host, () => GameHost.FindActive("LevelUpPanel") != null, 60), "no level-up from kills");
             Assert.Equal("2", Text("LevelUpPanel/TitleText"));
-            Assert.True(Game.IsPause);
+            Assert.True(TheGame.IsPause);
             var cards = Cards();
             Assert.Equal(3, cards.Count);
             Assert.Equal(cards.Count, cards.Distinct().Count());
@@ -313,7 +284,7 @@ namespace Tests
             host.Run("tap LevelUpPanel/ItemContent/Item(Clone)#0");
             host.Run("wait 0.1");
             Assert.Null(GameHost.FindActive("LevelUpPanel"));
-            Assert.False(Game.IsPause);
+            Assert.False(TheGame.IsPause);
             if (TelroDor.GameEntry.DataTable.GetDataTable<TBWeaponBase>().GetDataRow(picked) != null)
             {
                 Assert.Equal(weaponLevel + 1, NowGameData.Instance.GetWeaponLevel(picked));
@@ -379,7 +350,7 @@ namespace Tests
             Assert.True(RunUntil(host, () => GameHost.FindActive("BoxPanel") != null, 5));
             host.Run("stick 0 0");
             Assert.NotNull(GameHost.FindActive("BoxPanel/Bg1/LostBtn"));
-            Assert.True(Game.IsPause);
+            Assert.True(TheGame.IsPause);
             // Chest 60013 = loot table 101, 3 rewards; gold 10..30 per reward (60016).
             var gold = int.Parse(GameHost.FindActive("BoxPanel").GetComponent<BoxPanel>().GetGoldText.text);
             Assert.InRange(gold, 30, 89);
@@ -397,7 +368,7 @@ namespace Tests
             host.Run("tap BoxPanel/Bg2");
             host.Run("wait 1.5");
             Assert.Null(GameHost.FindActive("BoxPanel"));
-            Assert.False(Game.IsPause);
+            Assert.False(TheGame.IsPause);
             Assert.True(NowGameData.Instance.GoldNum >= goldBefore + gold);
             Assert.Equal(NowGameData.Instance.GoldNum.ToString(), Text("UIMain/Top/GoldText"));
         }
@@ -439,7 +410,7 @@ namespace Tests
 
             var heroAt = Hero.GetRoot().position;
             host.Run("tap UIMain/Test/AddBox");
-            var chest = Game.GetScene().GetNoExpDropItem().Single(d => d.Tid == 60013);
+            var chest = TheGame.GetScene().GetNoExpDropItem().Single(d => d.Tid == 60013);
             Assert.Equal(heroAt + new Vector3(5, 5), chest.StartPos);
 
             host.Run("key Space");
@@ -447,7 +418,7 @@ namespace Tests
 
             host.Run("tap UIMain/Test/BoxBtn");
             Assert.NotNull(GameHost.FindActive("BoxPanel/Bg1/LostBtn"));
-            Assert.True(Game.IsPause);
+            Assert.True(TheGame.IsPause);
             host.Run("tap BoxPanel/Bg1/LostBtn");
             host.Run("tap BoxPanel/Bg2");
 
