@@ -37,7 +37,7 @@ public class FuTouCheck : Check
         angleSpeed = UnityEngine.Random.Range(1f, 5f);
 
         // userdata must be a boxed Vector3 holding the launch direction, or the cast throws. The
-        // speed is scaled by weapon Speed and the player's Speed attribute.
+        // speed is scaled by weapon Speed and the player's BulletSpeed attribute.
         speed = baseSpeed * ((Vector3) userdata) * attackObj.weapon.Speed *
                 player.GetAttributeFieldValue("BulletSpeed"); //从左往右 往上顶飞抛出
         collider2D.enabled = true;

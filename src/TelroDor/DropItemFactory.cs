@@ -96,7 +96,7 @@ namespace TelroDor
         }
         /// <summary>
         /// Builds a cumulative weight list from item Rarity and picks one id from it; luck-flagged
-        /// items are scaled by the player's Lucky attribute.
+        /// items are scaled by the player's Luck attribute.
         /// </summary>
         private static int GetTools(Dictionary<int, bool> rewards)
         {
