@@ -11,24 +11,6 @@ namespace UnityGameFramework.Runtime
         private readonly Dictionary<int, List<EventHandler<GameEventArgs>>> m_Handlers = new Dictionary<int, List<EventHandler<GameEventArgs>>>();
         private readonly Queue<KeyValuePair<object, GameEventArgs>> m_Queue = new Queue<KeyValuePair<object, GameEventArgs>>();
 
-        /// <summary>Events fired and not yet dispatched, oldest first.</summary>
-        internal IEnumerable<GameEventArgs> PendingEvents
-        {
-            get
-            {
-                foreach (KeyValuePair<object, GameEventArgs> item in m_Queue)
-                {
-                    yield return item.Value;
-                }
-            }
-        }
-
-        internal int HandlerCount(int id)
-        {
-            List<EventHandler<GameEventArgs>> handlers;
-            return m_Handlers.TryGetValue(id, out handlers) ? handlers.Count : 0;
-        }
-
         public void Subscribe(int id, EventHandler<GameEventArgs> handler)
         {
             if (handler == null)

@@ -19,18 +19,6 @@ namespace UnityGameFramework.Runtime
 
         private readonly List<LoadRequest> m_Requests = new List<LoadRequest>();
 
-        /// <summary>Asset names asked for and not yet answered.</summary>
-        internal IEnumerable<string> PendingAssetNames
-        {
-            get
-            {
-                foreach (LoadRequest request in m_Requests)
-                {
-                    yield return request.AssetName;
-                }
-            }
-        }
-
         public void LoadAsset(string assetName, LoadAssetCallbacks loadAssetCallbacks)
         {
             LoadAsset(assetName, loadAssetCallbacks, null);

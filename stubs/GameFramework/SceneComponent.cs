@@ -18,22 +18,8 @@ namespace UnityGameFramework.Runtime
             }
         }
 
-        internal string SceneAssetName
-        {
-            get;
-            set;
-        }
-
-        internal object UserData
-        {
-            get;
-            set;
-        }
-
         public override void Clear()
         {
-            SceneAssetName = null;
-            UserData = null;
         }
     }
 
@@ -49,29 +35,8 @@ namespace UnityGameFramework.Runtime
             }
         }
 
-        internal string SceneAssetName
-        {
-            get;
-            set;
-        }
-
-        internal string ErrorMessage
-        {
-            get;
-            set;
-        }
-
-        internal object UserData
-        {
-            get;
-            set;
-        }
-
         public override void Clear()
         {
-            SceneAssetName = null;
-            ErrorMessage = null;
-            UserData = null;
         }
     }
 
@@ -114,21 +79,11 @@ namespace UnityGameFramework.Runtime
         private sealed class LoadRequest
         {
             internal string AssetName;
-            internal object UserData;
             internal int Frame;
         }
 
         private readonly List<LoadRequest> m_Loading = new List<LoadRequest>();
         private readonly List<KeyValuePair<string, List<GameObject>>> m_Loaded = new List<KeyValuePair<string, List<GameObject>>>();
-
-        /// <summary>Root objects of each loaded scene.</summary>
-        internal IEnumerable<KeyValuePair<string, List<GameObject>>> LoadedScenes
-        {
-            get
-            {
-                return m_Loaded;
-            }
-        }
 
         public string[] GetLoadedSceneAssetNames()
         {
@@ -150,7 +105,7 @@ namespace UnityGameFramework.Runtime
             {
                 throw new GameFrameworkException(string.Format("Scene asset '{0}' is being loaded or already loaded.", sceneAssetName));
             }
-            m_Loading.Add(new LoadRequest { AssetName = sceneAssetName, UserData = userData, Frame = Time.frameCount });
+            m_Loading.Add(new LoadRequest { AssetName = sceneAssetName, Frame = Time.frameCount });
         }
 
         public void UnloadScene(string sceneAssetName)
@@ -188,9 +143,6 @@ namespace UnityGameFramework.Runtime
             if (template == null)
             {
                 LoadSceneFailureEventArgs failure = ReferencePool.Acquire<LoadSceneFailureEventArgs>();
-                failure.SceneAssetName = request.AssetName;
-                failure.ErrorMessage = string.Format("Can not load scene '{0}'.", request.AssetName);
-                failure.UserData = request.UserData;
                 eventComponent.Fire(this, failure);
                 return;
             }
@@ -213,8 +165,6 @@ namespace UnityGameFramework.Runtime
             m_Loaded.Add(new KeyValuePair<string, List<GameObject>>(request.AssetName, roots));
 
             LoadSceneSuccessEventArgs success = ReferencePool.Acquire<LoadSceneSuccessEventArgs>();
-            success.SceneAssetName = request.AssetName;
-            success.UserData = request.UserData;
             eventComponent.Fire(this, success);
         }
     }

@@ -5,17 +5,12 @@ namespace GameFramework
     {
         public static class Random
         {
-            private static System.Random s_Random = new System.Random();
+            private static readonly System.Random s_Random = new System.Random();
 
             /// <summary>A number from min (included) to max (excluded).</summary>
             public static int GetRandom(int minValue, int maxValue)
             {
                 return s_Random.Next(minValue, maxValue);
-            }
-
-            internal static void SetSeed(int seed)
-            {
-                s_Random = new System.Random(seed);
             }
         }
 

@@ -66,12 +66,6 @@ namespace UnityEngine
             Engine.Resetting += Reset;
         }
 
-        // The name the contract uses for the same record.
-        internal static List<string> ActivityLog
-        {
-            get { return Calls; }
-        }
-
         internal static void Reset()
         {
             Calls.Clear();

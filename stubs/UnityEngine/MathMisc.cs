@@ -135,13 +135,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        internal static System.Random Source = new System.Random();
-
-        // Restarts the sequence (tests and Engine.Reset may use it for repeatable runs).
-        internal static void InitState(int seed)
-        {
-            Source = new System.Random(seed);
-        }
+        private static readonly System.Random Source = new System.Random();
 
         // Both ends included.
         public static float Range(float minInclusive, float maxInclusive)
@@ -181,11 +175,6 @@ namespace UnityEngine
                 return -1;
             }
             return Array.IndexOf(Names, layerName);
-        }
-
-        internal static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < Names.Length ? Names[layer] ?? "" : "";
         }
     }
 }
