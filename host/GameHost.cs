@@ -246,9 +246,11 @@ namespace Host
             }
             var shown = new List<string>();
             var text = t.GetComponent<Text>();
-            if (text != null)
+            var tmpText = t.GetComponent<TMPro.TMP_Text>();
+            if (text != null || tmpText != null)
             {
-                shown.Add("\"" + text.text + "\"" + (text.color.Equals(Color.red) ? " (red)" : ""));
+                Graphic graphic = text != null ? text : tmpText;
+                shown.Add("\"" + (text != null ? text.text : tmpText.text) + "\"" + (graphic.color.Equals(Color.red) ? " (red)" : ""));
             }
             var button = t.GetComponent<Button>();
             if (button != null)

@@ -133,21 +133,23 @@ namespace Tests
         public void Stick_moves_the_hero_at_his_speed_the_tiles_follow_and_the_hud_counts()
         {
             var host = EnterBattle();
+            // No whip, so no kill's level-up stops the clock on the long walk.
+            Hero.heroWeapons.ReSet();
             Do(host, "tap GetToolPanel/NoVideoBtn");
-            Assert.Equal(2f, Hero.GetAttributeFieldValue("MoveSpeed"));
+            Assert.Equal(0.6f, Hero.GetAttributeFieldValue("MoveSpeed"), 3);
 
             float t0 = TheScene.GameTime;
             Do(host, "stick 3 4");
             Do(host, "wait 1");
             Do(host, "stick 0 0");
             Do(host, "wait 0.5");
-            float moved = 2f * (TheScene.GameTime - 0.5f - t0);
+            float moved = 0.6f * (TheScene.GameTime - 0.5f - t0);
             Assert.Equal(0.6f * moved, Hero.GetRoot().position.x, 1);
             Assert.Equal(0.8f * moved, Hero.GetRoot().position.y, 1);
 
             // Past x = 10.24 the column of tiles on the left is moved to the right.
             Do(host, "stick 1 0");
-            Do(host, "wait 5.5");
+            Do(host, "wait 17");
             Do(host, "stick 0 0");
             var x = Hero.GetRoot().position.x;
             Assert.True(x > 10.24f, "hero at " + x);
@@ -200,19 +202,20 @@ namespace Tests
         [Fact]
         public void Stage_rows_go_to_their_spawner_by_target_and_the_monsters_chase()
         {
-            // Beside the first map's own rows (s1): a swarm, a big chaser, a brazier, a ring a second later.
+            // Beside the first map's own rows (s1): a swarm, a big chaser, a brazier, a ring two seconds later.
             var host = BattleWith(
                 "901 s1 0 1800 10103 2 60000 5 10 1 1 10 11 0",
                 "903 s1 0 1800 10104 3 60000 1 1 1.5 1 8 9 0",
                 "904 s1 0 1800 10107 9 60000 1 1 1 1 6 7 0",
-                "902 s1 1 1800 10105 4 1000 6 6 1 1 5 6 20");
+                "902 s1 2 1800 10105 4 1000 6 6 1 1 5 6 20");
             Do(host, "wait 0.1");
 
-            // Row 1 of s1 (target 1): 2 of monster 10101, 8 to 12 away, chasing at 1.2.
+            // Row 1 of s1 (target 1): 2 of monster 10101, 8 to 12 away, chasing at 0.36.
             var chasers = Monsters(m => m.StageInfoId == 1);
             Assert.Equal(2, chasers.Count);
-            Assert.All(chasers, m => Assert.InRange(Distance(m), 7.8f, 12f));
-            Assert.All(chasers, m => Assert.Equal(1.2f, m.MoveSpeed, 3));
+            // Two that spawn on one spot push each other apart.
+            Assert.All(chasers, m => Assert.InRange(Distance(m), 7.5f, 12f));
+            Assert.All(chasers, m => Assert.Equal(0.36f, m.MoveSpeed, 3));
             var big = Monsters(m => m.StageInfoId == 903).Single();
             Assert.Equal(1.5f, Math.Abs(big.GetRoot().localScale.x), 3);
             var brazier = Monsters(m => m.StageInfoId == 904).Single();
@@ -223,9 +226,10 @@ namespace Tests
             var big0 = Distance(big);
             var brazier0 = brazier.GetRoot().position;
             var swarm0 = swarm.Select(m => m.GetRoot().position).ToList();
-            Do(host, "wait 0.5");
-            Assert.All(chasers.Select((m, i) => d0[i] - Distance(m)), d => Assert.InRange(d, 0.5f, 0.7f));
-            Assert.InRange(big0 - Distance(big), 0.3f, 0.5f);
+            Do(host, "wait 1.5");
+            // On average: when one pushes the other, one gains what the other loses.
+            Assert.InRange(chasers.Select((m, i) => d0[i] - Distance(m)).Average(), 0.44f, 0.64f);
+            Assert.InRange(big0 - Distance(big), 0.26f, 0.46f);
             Assert.Equal(brazier0, brazier.GetRoot().position);
             // The swarm keeps one heading, across the hero's place.
             var heading = (swarm[0].GetRoot().position - swarm0[0]).normalized;
@@ -233,7 +237,7 @@ namespace Tests
             var centre = swarm0.Aggregate(Vector3.zero, (a, b) => a + b) * 0.2f;
             Assert.True(Vector3.Dot(heading, (Hero.GetRoot().position - centre).normalized) > 0.99f);
 
-            // Row 902 (target 4) at 1 s: a ring of 6 of monster 10105 (Monster2's pool), 5 from the hero, 60 degrees apart.
+            // Row 902 (target 4) at 2 s: a ring of 6 of monster 10105 (Monster2's pool), 5 from the hero, 60 degrees apart.
             var ring = WaitForSpawn(host, 902);
             Assert.Equal(6, ring.Count);
             var hero = Hero.GetRoot().position;
@@ -242,7 +246,7 @@ namespace Tests
                 .Select(a => (a + 360) % 360).OrderBy(a => a).ToList();
             Assert.All(angles.Zip(angles.Skip(1), (a, b) => b - a), gap => Assert.Equal(60, gap, 1));
             Do(host, "wait 0.5");
-            Assert.All(ring, m => Assert.True(Vector3.Distance(m.GetRoot().position, hero) < 4.8f));
+            Assert.All(ring, m => Assert.True(Vector3.Distance(m.GetRoot().position, hero) < 4.95f));
         }
 
         [Fact]
@@ -307,24 +311,26 @@ namespace Tests
             // A bought talent: recovery +0.5 a second.
             Global.Instance.AddPlayerTalent(4, 5);
             EnterBattle(host);
+            // No whip, so no kill drops a heart that heals.
+            Hero.heroWeapons.ReSet();
             Do(host, "tap GetToolPanel/NoVideoBtn");
             Assert.Equal(0.5f, Hero.GetAttributeFieldValue("Recovery"));
             Assert.Equal(1f, Hero.GetAttributeFieldValue("Armor"));
 
             var hp = new List<float>();
-            for (int i = 0; i < 30 * 15 && (hp.Count == 0 || hp.Min() == 120f || hp.Count < hp.IndexOf(hp.Min()) + 60); i++)
+            for (int i = 0; i < 30 * 50 && (hp.Count == 0 || hp.Min() == 120f || hp.Count < hp.FindIndex(h => h < 120f) + 60); i++)
             {
                 Do(host, "wait 0.03");
                 hp.Add(Hero.CurHp);
             }
-            // Only monster 10101 (damage 5) is out in the first 15 s: each touch costs 5 - 1 armour
+            // Only monster 10101 (damage 5) is out in the first 50 s: each touch costs 5 - 1 armour
             // (-3.5 when the second's recovery lands in the same frame).
             var changes = hp.Zip(hp.Skip(1), (a, b) => b - a).Where(d => d != 0).ToList();
             Assert.Contains(-4f, changes);
             Assert.All(changes.Where(d => d < 0), d => Assert.Contains(d, new[] { -4f, -3.5f }));
             Assert.Contains(0.5f, changes);
             int tick1 = hp.Zip(hp.Skip(1), (a, b) => b - a).ToList().IndexOf(0.5f);
-            int tick2 = hp.Zip(hp.Skip(1), (a, b) => b - a).ToList().FindIndex(tick1 + 1, d => d == 0.5f);
+            int tick2 = hp.Zip(hp.Skip(1), (a, b) => b - a).ToList().FindIndex(tick1 + 1, d => d == 0.5f || d == -3.5f);
             if (tick2 > 0)
             {
                 Assert.InRange(tick2 - tick1, 29, 31);

@@ -71,6 +71,8 @@ namespace Tests
             Do(host, "wait 0.1");
             Assert.True(TheGame.IsPause);
             Assert.Equal(Mathf.FloorToInt(Hero.GetAttributeFieldValue("MaxHp")).ToString(), TestGame.Find<Text>("PausePanel/Content1/Item1/Value").text);
+            // A Knight with no speed bonus moves at the base 0.6, shown as no change.
+            Assert.Equal("一", TestGame.Find<Text>("PausePanel/Content1/Item4/Value").text);
             Assert.Equal("1", TestGame.Find<Text>("PausePanel/SkillContent/SkillEntity(Clone)/Text").text);
             Assert.Equal("Weapon_Whip", TestGame.Find<Image>("PausePanel/SkillContent/SkillEntity(Clone)/Icon").sprite.name);
             Assert.True(Playing("BGM_Battle"));

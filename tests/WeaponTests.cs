@@ -111,7 +111,9 @@ namespace Tests
             var hits = MonsterHits();
             var whip = Hero.GetAllWeapons().Single();
             Assert.Equal(10001, whip.ID);
-            Assert.True(RunUntil(host, () => NowGameData.Instance.KillNum >= 3, 30));
+            Assert.True(RunUntil(host, () => NowGameData.Instance.KillNum >= 3, 100));
+            // Each hit floats up as a TextMeshPro number over the HP bar form, which the screen prints.
+            Assert.True(RunUntil(host, () => host.Screen().Split('\n').Any(l => l.Contains("UIHpBar/DamageText") && l.Contains("/Text: \"-")), 5));
             host.Run("wait 0.3");
 
             Assert.Contains(Engine.SceneObjects, go => go.name == "AttackRound");
@@ -142,7 +144,7 @@ namespace Tests
             {
                 frozen |= !Hero.frozenProp && LiveMonsters().Any(m => m.FrozenTime > 0);
                 return weaponId == 10016 ? frozen : hits.Count > 0 || NowGameData.Instance.KillNum > 0;
-            }, weaponId == 10011 ? 70 : 20, takeBoxes: true);
+            }, weaponId == 10011 ? 100 : 70, takeBoxes: true);
             Assert.True(done, "weapon " + weaponId + " never reached a monster");
         }
 
@@ -171,7 +173,7 @@ namespace Tests
             Hero.SetEquipmentAttribute("Power", 0.5f);
             var hits = MonsterHits();
             host.Run("tap GetToolPanel/NoVideoBtn");
-            Assert.True(RunUntil(host, () => hits.Count >= 3, 30));
+            Assert.True(RunUntil(host, () => hits.Count >= 3, 100));
 
             // round(10 x 1.5 x 2 - 1) = 29
             Assert.All(hits, d => Assert.Equal(29, d));
@@ -227,6 +229,7 @@ namespace Tests
             Hero.SetEquipmentAttribute("Growth", -1);
 
             // Flame: a fire zone on the hero deals the table damage (10, never a crit) to monsters that come close.
+            Assert.True(RunUntil(host, () => LiveMonsters().Any(m => Vector3.Distance(m.GetRoot().position, Hero.GetRoot().position) < 2), 50, takeBoxes: true));
             Drop(60011, new Vector3(0.3f, 0));
             Assert.True(RunUntil(host, () => hits.Count >= 2, 15, takeBoxes: true));
             Assert.NotNull(Engine.SceneObjects.FirstOrDefault(go => go.name == "Prop_Flame(Clone)"));
@@ -271,7 +274,9 @@ namespace Tests
         public void Job16_a_full_xp_bar_opens_the_cards_and_a_pick_adds_or_raises_it()
         {
             var host = StartBattle();
-            Assert.True(RunUntil(host, () => GameHost.FindActive("LevelUpPanel") != null, 60), "no level-up from kills");
+            // The first bats arrive together; an untouchable hero lives to collect their gems.
+            Hero.SetEquipmentAttribute("Armor", 1000);
+            Assert.True(RunUntil(host, () => GameHost.FindActive("LevelUpPanel") != null, 200, takeBoxes: true), "no level-up from kills");
             Assert.Equal("2", Text("LevelUpPanel/TitleText"));
             Assert.True(TheGame.IsPause);
             var cards = Cards();
@@ -310,7 +315,8 @@ namespace Tests
             {
                 Assert.True(RunUntil(host, () => GameHost.FindActive("LevelUpPanel") != null, 5));
                 var cards = Cards();
-                Assert.InRange(cards.Count, 1, 3);
+                // A picked clover (luck) may bring a fourth card.
+                Assert.InRange(cards.Count, 1, 4);
                 Assert.DoesNotContain(10001, cards);
                 Assert.All(cards, id => Assert.Contains(id, allowed));
                 host.Run("tap LevelUpPanel/ItemContent/Item(Clone)#0");
@@ -394,7 +400,7 @@ namespace Tests
                 : "sprite " + TestGame.Find<Image>("UIMain/WeaponContent/WeaponItem(Clone)#0/Image").sprite.name);
             // The evolved whip keeps striking.
             var hits = MonsterHits();
-            Assert.True(RunUntil(host, () => hits.Count > 0, 20));
+            Assert.True(RunUntil(host, () => hits.Count > 0, 70));
         }
 
         [Fact]
