@@ -148,8 +148,12 @@ namespace Tests
             Assert.Equal(0.8f * moved, Hero.GetRoot().position.y, 1);
 
             // Past x = 10.24 the column of tiles on the left is moved to the right.
+            // Bats that meet him head-on may push him back a little on the way.
             Do(host, "stick 1 0");
-            Do(host, "wait 17");
+            for (int i = 0; i < 60 && Hero.GetRoot().position.x <= 10.24f; i++)
+            {
+                Do(host, "wait 0.5");
+            }
             Do(host, "stick 0 0");
             var x = Hero.GetRoot().position.x;
             Assert.True(x > 10.24f, "hero at " + x);
