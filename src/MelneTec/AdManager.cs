@@ -622,7 +622,7 @@ namespace MelneTec
         }
         
         /// <summary>
-        /// Builds one line per stack frame, e.g. "Foo.Bar (Int32 x, String y) (at
+        /// Builds a first line "ExceptionType: message", then one line per stack frame, e.g. "Foo.Bar (Int32 x, String y) (at
         /// /Assets/Scripts/Foo.cs:42)". A null exception reports nothing.
         /// </summary>
         static void _HandleException(Exception e, string message, bool uncaught)
@@ -638,7 +638,7 @@ namespace MelneTec
                 // Extra context goes after "***" on a new line.
                 exception = string.Format("{0}{1}***{2}", exception, System.Environment.NewLine, message);
             }
-            StringBuilder builder = new StringBuilder("");
+            StringBuilder builder = new StringBuilder(string.Format("{0}: {1}{2}", exceptionName, exception, System.Environment.NewLine));
             // true requests file and line information. Without it GetFileName returns null and the
             // "(at …)" part is omitted.
             StackTrace st = new StackTrace(e, true);

@@ -34,8 +34,11 @@ namespace MelneTec
                 _androidBridge = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             }
 
-            _androidBridge.GetStatic<AndroidJavaObject>("currentActivity")
-                .Call("sendEvent", eventJson);
+            // The activity wrapper holds a native reference; it is released after each call.
+            using (AndroidJavaObject activity = _androidBridge.GetStatic<AndroidJavaObject>("currentActivity"))
+            {
+                activity.Call("sendEvent", eventJson);
+            }
         }
     }
 }

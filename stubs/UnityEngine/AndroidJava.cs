@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         internal readonly string ClassName;
 
@@ -34,6 +34,11 @@ namespace UnityEngine
                 }
             }
             return default(ReturnType);
+        }
+
+        // No native reference stands behind a wrapper here, so there is nothing to release.
+        public void Dispose()
+        {
         }
     }
 
