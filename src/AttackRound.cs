@@ -1033,11 +1033,13 @@ public class AttackRound : MonoBehaviour
     }
     private void Do10016()
     {
-        // Only fires on the frame where elapseTime is zero, so with Amount above 1 only one strike
-        // is spawned and atkTimes never reaches Amount.
         if (atkTimes < Amount)
         {
             if (elapseTime == 0)
+            {
+                ShowAttack10016();
+            }
+            else if (atkTimes <= (int)(elapseTime / weapon.Interval))
             {
                 ShowAttack10016();
             }

@@ -30,6 +30,7 @@ public class BulletCheck : Check
         {
             m_transform.position += dir * speed * elapseSeconds;
         }
+        base.OnUpdate(elapseSeconds, realElapseSeconds);
     }
 
     private void OnTriggerEnter2D(Collider2D collider)

@@ -38,9 +38,9 @@ public class DaSuanCheck : Check
         if (isInit && lv != weapon.Level)
         {
             lv = weapon.Level;
-            // After a level change the scale is set from weapon Area alone, without the player's
-            // Area multiplier that Init applies.
-            m_transform.localScale = Vector3.one * weapon.Area;
+            // After a level change the scale is set again from weapon Area × the player's Area
+            // attribute, as in Init.
+            m_transform.localScale = Vector3.one * weapon.Area * player.GetAttributeFieldValue("Area");
         }
     }
 

@@ -25,6 +25,11 @@ public class DropItem : MonoBehaviour
         GameEntry.Event.Subscribe(BombEventsArgs.EventId, SetStart);
     }
 
+    private void OnDestroy()
+    {
+        GameEntry.Event.Unsubscribe(BombEventsArgs.EventId, SetStart);
+    }
+
     public void InitData()
     {
         Node = GameObject.FindGameObjectWithTag("World");

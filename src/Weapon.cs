@@ -1,6 +1,7 @@
 using GameFramework.DataTable;
 using TelroDor;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 [Serializable]
@@ -135,18 +136,18 @@ public class Weapon : IEquipment
         Rarity = int.Parse(recordData.Rarity);
 
         // For example with BaseDamage "10|12|15" and level 2 the value is 12.
-        BaseDamage = float.Parse(recordData.BaseDamage.Split('|')[Level - 1]);
-        Area = float.Parse(recordData.Area.Split('|')[Level - 1]);
-        Speed = float.Parse(recordData.Speed.Split('|')[Level - 1]);
+        BaseDamage = float.Parse(recordData.BaseDamage.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Area = float.Parse(recordData.Area.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Speed = float.Parse(recordData.Speed.Split('|')[Level - 1], CultureInfo.InvariantCulture);
         Amount = int.Parse(recordData.Amount.Split('|')[Level - 1]);
-        Duration = float.Parse(recordData.Duration.Split('|')[Level - 1]);
+        Duration = float.Parse(recordData.Duration.Split('|')[Level - 1], CultureInfo.InvariantCulture);
         Penetration = int.Parse(recordData.Penetration.Split('|')[Level - 1]);
-        Cooldown = float.Parse(recordData.Cooldown.Split('|')[Level - 1]);
-        Interval = float.Parse(recordData.Interval.Split('|')[Level - 1]);
-        Delay = float.Parse(recordData.Delay.Split('|')[Level - 1]);
-        Knockback = float.Parse(recordData.Knockback.Split('|')[Level - 1]);
+        Cooldown = float.Parse(recordData.Cooldown.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Interval = float.Parse(recordData.Interval.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Delay = float.Parse(recordData.Delay.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Knockback = float.Parse(recordData.Knockback.Split('|')[Level - 1], CultureInfo.InvariantCulture);
         // The crit chance is read from the Chance column.
-        Critical = float.Parse(recordData.Chance.Split('|')[Level - 1]);
+        Critical = float.Parse(recordData.Chance.Split('|')[Level - 1], CultureInfo.InvariantCulture);
 
         // PoolLimit, MaxLevel, Rarity and IgnorePlayerAttribute are single values, not per-level
         // lists.
@@ -154,7 +155,7 @@ public class Weapon : IEquipment
 
         BlockByWalls = int.Parse(recordData.BlockByWalls.Split('|')[Level - 1]);
         IgnorePlayerAttribute = recordData.IgnorePlayerAttribute;
-        CritRatio = float.Parse(recordData.CritRatio.Split('|')[Level - 1]);
+        CritRatio = float.Parse(recordData.CritRatio.Split('|')[Level - 1], CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -168,23 +169,23 @@ public class Weapon : IEquipment
         MaxLevel = int.Parse(recordData.MaxLevel);
         Rarity = int.Parse(recordData.Rarity);
 
-        BaseDamage = float.Parse(recordData.BaseDamage.Split('|')[Level - 1]);
-        Area = float.Parse(recordData.Area.Split('|')[Level - 1]);
-        Speed = float.Parse(recordData.Speed.Split('|')[Level - 1]);
+        BaseDamage = float.Parse(recordData.BaseDamage.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Area = float.Parse(recordData.Area.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Speed = float.Parse(recordData.Speed.Split('|')[Level - 1], CultureInfo.InvariantCulture);
         Amount = int.Parse(recordData.Amount.Split('|')[Level - 1]);
-        Duration = float.Parse(recordData.Duration.Split('|')[Level - 1]);
+        Duration = float.Parse(recordData.Duration.Split('|')[Level - 1], CultureInfo.InvariantCulture);
         Penetration = int.Parse(recordData.Penetration.Split('|')[Level - 1]);
-        Cooldown = float.Parse(recordData.Cooldown.Split('|')[Level - 1]);
-        Interval = float.Parse(recordData.Interval.Split('|')[Level - 1]);
-        Delay = float.Parse(recordData.Delay.Split('|')[Level - 1]);
-        Knockback = float.Parse(recordData.Knockback.Split('|')[Level - 1]);
-        Critical = float.Parse(recordData.Chance.Split('|')[Level - 1]);
+        Cooldown = float.Parse(recordData.Cooldown.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Interval = float.Parse(recordData.Interval.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Delay = float.Parse(recordData.Delay.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Knockback = float.Parse(recordData.Knockback.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Critical = float.Parse(recordData.Chance.Split('|')[Level - 1], CultureInfo.InvariantCulture);
 
         PoolLimit = int.Parse(recordData.PoolLimit);
 
         BlockByWalls = int.Parse(recordData.BlockByWalls.Split('|')[Level - 1]);
         IgnorePlayerAttribute = recordData.IgnorePlayerAttribute;
-        CritRatio = float.Parse(recordData.CritRatio.Split('|')[Level - 1]);
+        CritRatio = float.Parse(recordData.CritRatio.Split('|')[Level - 1], CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -206,23 +207,23 @@ public class Weapon : IEquipment
         MaxLevel = int.Parse(weapon2RecordData.MaxLevel);
         Rarity = int.Parse(weapon2RecordData.Rarity);
 
-        BaseDamage = float.Parse(weapon2RecordData.BaseDamage.Split('|')[Level - 1]);
-        Area = float.Parse(weapon2RecordData.Area.Split('|')[Level - 1]);
-        Speed = float.Parse(weapon2RecordData.Speed.Split('|')[Level - 1]);
+        BaseDamage = float.Parse(weapon2RecordData.BaseDamage.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Area = float.Parse(weapon2RecordData.Area.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Speed = float.Parse(weapon2RecordData.Speed.Split('|')[Level - 1], CultureInfo.InvariantCulture);
         Amount = int.Parse(weapon2RecordData.Amount.Split('|')[Level - 1]);
-        Duration = float.Parse(weapon2RecordData.Duration.Split('|')[Level - 1]);
+        Duration = float.Parse(weapon2RecordData.Duration.Split('|')[Level - 1], CultureInfo.InvariantCulture);
         Penetration = int.Parse(weapon2RecordData.Penetration.Split('|')[Level - 1]);
-        Cooldown = float.Parse(weapon2RecordData.Cooldown.Split('|')[Level - 1]);
-        Interval = float.Parse(weapon2RecordData.Interval.Split('|')[Level - 1]);
-        Delay = float.Parse(weapon2RecordData.Delay.Split('|')[Level - 1]);
-        Knockback = float.Parse(weapon2RecordData.Knockback.Split('|')[Level - 1]);
-        Critical = float.Parse(weapon2RecordData.Chance.Split('|')[Level - 1]);
+        Cooldown = float.Parse(weapon2RecordData.Cooldown.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Interval = float.Parse(weapon2RecordData.Interval.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Delay = float.Parse(weapon2RecordData.Delay.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Knockback = float.Parse(weapon2RecordData.Knockback.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Critical = float.Parse(weapon2RecordData.Chance.Split('|')[Level - 1], CultureInfo.InvariantCulture);
 
         PoolLimit = int.Parse(weapon2RecordData.PoolLimit);
 
         BlockByWalls = int.Parse(weapon2RecordData.BlockByWalls.Split('|')[Level - 1]);
         IgnorePlayerAttribute = weapon2RecordData.IgnorePlayerAttribute;
-        CritRatio = float.Parse(weapon2RecordData.CritRatio.Split('|')[Level - 1]);
+        CritRatio = float.Parse(weapon2RecordData.CritRatio.Split('|')[Level - 1], CultureInfo.InvariantCulture);
 
         // Listeners receive the new ID only after every stat has been updated.
         if (evolutionAction != null)

@@ -59,6 +59,34 @@ namespace Tests
             Assert.Empty(Monsters(m => m.StageInfoId < 31));
         }
 
+        [Fact]
+        public void A_comma_decimal_locale_reads_the_same_table_values()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                var host = TestGame.Start();
+                Global.Instance.AddSceneDifficulities(10002, 1);
+                EnterBattle(host, 1, true);
+                Do(host, "tap GetToolPanel/NoVideoBtn");
+                Do(host, "wait 0.5");
+                // As above: HP 15 x MobMaxHP 2, damage 8 x 1.6; the knight's speed 1 - 0.4.
+                var spawned = Monsters(m => m.StageInfoId == 31);
+                Assert.Equal(4, spawned.Count);
+                Assert.All(spawned, m => Assert.Equal(30f, m.Hp));
+                Assert.All(spawned, m => Assert.Equal(8f * 1.6f, m.Damage, 3));
+                Assert.Equal(0.6f, Hero.GetAttributeFieldValue("MoveSpeed"), 3);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         // Job 9
         [Fact]
         public void Loading_bar_closes_when_the_hud_opens_and_the_backdrop_hides()
@@ -305,6 +333,20 @@ namespace Tests
             Assert.Equal(12, spawned.Count);
             var hero = Hero.GetRoot().position;
             Assert.All(spawned, m => Assert.Contains(Math.Round(Vector3.Distance(m.GetRoot().position, hero), 3), new[] { 6.0, 7.0 }));
+        }
+
+        [Fact]
+        public void A_monster_left_far_behind_is_brought_closer_on_its_own_side()
+        {
+            // A brazier (target 9 stands still) 10 units out: at the 3 s check it is moved to 7 away, same side.
+            var host = BattleWith("916 s1 0 1800 10107 9 60000 1 1 1 1 10 11 0");
+            var brazier = WaitForSpawn(host, 916).Single();
+            var from = brazier.GetRoot().position - Hero.GetRoot().position;
+            Assert.Equal(10f, from.magnitude, 1);
+            Do(host, "wait 3.5");
+            var to = brazier.GetRoot().position - Hero.GetRoot().position;
+            Assert.Equal(7f, to.magnitude, 1);
+            Assert.True(Vector3.Dot(from.normalized, to.normalized) > 0.99f);
         }
 
         // Job 14

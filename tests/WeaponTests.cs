@@ -164,6 +164,40 @@ namespace Tests
         }
 
         [Fact]
+        public void Thrown_knives_that_hit_nothing_are_gone_after_their_duration()
+        {
+            var host = StartBattle(resume: false);
+            Hero.heroWeapons.ReSet();
+            Hero.AddWeapon(10003);
+            Hero.SetEquipmentAttribute("Armor", 1000);
+            Hero.SetEquipmentAttribute("Growth", -1);
+            host.Run("tap GetToolPanel/NoVideoBtn");
+            host.Run("wait 6");
+            // Speed 10 for Duration 2: no knife gets more than 20 units out.
+            var knives = Engine.SceneObjects.Where(go => go.name == "Attack_Knife" && go.activeInHierarchy).ToList();
+            Assert.NotEmpty(knives);
+            Assert.All(knives, k => Assert.True(Vector3.Distance(k.transform.position, Hero.GetRoot().position) < 20.5f));
+        }
+
+        [Fact]
+        public void Garlic_keeps_the_player_area_when_it_levels_up()
+        {
+            var host = StartBattle(resume: false);
+            Hero.heroWeapons.ReSet();
+            NowGameData.Instance.AddPlayerWeapon(10008, 1);
+            // The candelabra: Area +10%.
+            NowGameData.Instance.AddPlayerEquip(50004, 1);
+            host.Run("tap GetToolPanel/NoVideoBtn");
+            host.Run("wait 0.5");
+            var garlic = Engine.SceneObjects.First(go => go.name == "Attack_Garlic" && go.activeInHierarchy).transform;
+            Assert.Equal(1.1f, garlic.localScale.x, 3);
+            NowGameData.Instance.AddPlayerWeapon(10008, 1);
+            host.Run("wait 0.1");
+            // Level 2: Area 1.1 x the player's Area 1.1.
+            Assert.Equal(1.21f, garlic.localScale.x, 3);
+        }
+
+        [Fact]
         public void Hits_deal_base_damage_times_power_times_crit_minus_armour()
         {
             // Difficulty 1 of map 10001 gives monsters 1 armour; Luck 21 makes every hit a crit (0.05 x 21 >= 1).
@@ -268,6 +302,14 @@ namespace Tests
             var drops = TheGame.GetScene().GetAllDropItem().Where(d => d.Tid == 60001 || d.Tid == 60004 || d.Tid == 60006).ToList();
             Assert.Equal(200, drops.Count);
             Assert.InRange(drops.Count(d => d.Tid == 60004), 120, 190);
+
+            // Table 3 (the brazier's, stage row 6) has a second luck item, chest 60013 (rarity 2): 202 of 303 + 202 + 20.
+            var chests = TheGame.GetScene().GetAllDropItem().Count(d => d.Tid == 60013);
+            for (int i = 0; i < 200; i++)
+            {
+                DropItemFactory.CreateDropItem(6, far);
+            }
+            Assert.InRange(TheGame.GetScene().GetAllDropItem().Count(d => d.Tid == 60013) - chests, 50, 110);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using GameFramework.DataTable;
 using UnityEngine;
 
@@ -28,7 +29,7 @@ namespace TelroDor
             {
                 // Each table rolls on its own; a chance of 0.3 gives about a 30% drop, and a
                 // chance of 1 always drops.
-                if (UnityEngine.Random.Range(0f, 1f) <= float.Parse(lootChance[i]))
+                if (UnityEngine.Random.Range(0f, 1f) <= float.Parse(lootChance[i], CultureInfo.InvariantCulture))
                 {
                     indexValue.Add(int.Parse(lootTable[i]));
                 }
@@ -112,15 +113,13 @@ namespace TelroDor
                     list.ID = pair.Key;
                     if (ranges.Count == 0)
                     {
-                        // Lucky only scales an item that is first in the list; later luck items
-                        // just add their plain Rarity.
                         list.Rarity = Mathf.FloorToInt(int.Parse(reward.Rarity) * lucky );
                     }
                     else
                     {
                         // Worked example: Rarity values 10, 20 and 30 give running totals of 10,
-                        // 30 and 60.
-                        list.Rarity = int.Parse(reward.Rarity) + ranges[ranges.Count - 1].Rarity;
+                        // 30 and 60; a luck item's Rarity is scaled by Lucky first.
+                        list.Rarity = Mathf.FloorToInt(int.Parse(reward.Rarity) * lucky) + ranges[ranges.Count - 1].Rarity;
                     }
                     ranges.Add(list);
                 }
@@ -148,9 +147,9 @@ namespace TelroDor
             for (int i = ranges.Count - 1; i >= 0; i--)
             {
                 if (i == 0) _result = ranges[i].ID;
-                // Scanning down, the first total that ran exceeds chooses the entry after it; when
-                // ran is no larger than the first total, entry 0 is kept.
-                if (ran > ranges[i].Rarity)
+                // Scanning down, the first total that ran reaches chooses the entry after it; when
+                // ran is below the first total, entry 0 is kept.
+                if (ran >= ranges[i].Rarity)
                 {
                     int index = i + 1;
                     if (index >= ranges.Count)

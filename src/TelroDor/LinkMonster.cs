@@ -61,7 +61,7 @@ namespace TelroDor
                 if (loss.magnitude > 8)
                 {
                     // A monster 10 units away lands 7 units from the player on the same side.
-                    _transform.position = playerTrans.position + loss * 0.7f;
+                    _transform.position = playerTrans.position - loss * 0.7f;
                     // Turning on auto sync makes physics see the moved transform right away.
                     Physics2D.autoSyncTransforms = true;
                 }

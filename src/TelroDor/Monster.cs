@@ -103,9 +103,9 @@ namespace TelroDor
                 if (_animator != null)
                 {
                     // Freezing stops the animation, zeroes the velocity and tints the sprite blue.
-                    // Unfreezing restores speed 1 and white. None of this happens when there is no
-                    // Animator.
-                    _animator.speed = _frozenTime <= 0 ? 1 : 0;
+                    // Unfreezing restores speed 1 (type 9 stays paused) and white. None of this
+                    // happens when there is no Animator.
+                    _animator.speed = _frozenTime <= 0 && MonsterType != 9 ? 1 : 0;
                     _rigidbody.velocity = Vector2.zero;
                     _render.color = _frozenTime <= 0 ? Color.white : Color.blue;
                 }

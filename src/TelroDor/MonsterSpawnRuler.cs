@@ -114,7 +114,7 @@ namespace TelroDor
 
         private void OnLoadFailure(string assetName, LoadResourceStatus status, string errorMessage, object userData)
         {
-
+            Debug.LogError("加载失败+" + assetName);
         }
 
 

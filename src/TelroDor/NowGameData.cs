@@ -1,6 +1,7 @@
 using GameFramework.DataTable;
 using GameFramework.Event;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace TelroDor
@@ -219,7 +220,7 @@ namespace TelroDor
             string[] values = dataRow.BonusValue.Split('|');
             string propery = dataRow.BonusProperty;
             // Level n picks the nth '|' value, e.g. BonusValue "5|10|20" at level 2 gives 10.
-            float value = float.Parse(values[_playerEquip[equipID] - 1]);
+            float value = float.Parse(values[_playerEquip[equipID] - 1], CultureInfo.InvariantCulture);
             nowplayer.SetEquipmentAttribute(propery, value);
         }
 

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
 using System;
+using System.Globalization;
 
 namespace TelroDor
 {
@@ -72,6 +73,10 @@ namespace TelroDor
         private int _level;
 
         private List<TBPassiveBase> _passiveList;
+        /// <summary>
+        /// Bonus each passive last added to its base field, taken off again before the next one.
+        /// </summary>
+        private List<float> _passiveBonus;
 
         /// <summary>
         /// Level only ever rises: a value equal to or below the current level is ignored and does
@@ -145,6 +150,7 @@ namespace TelroDor
             _attribute.Reroll = attributeRow.Reroll;
             _attribute.Skip = attributeRow.Skip;
             _passiveList = new List<TBPassiveBase>();
+            _passiveBonus = new List<float>();
 
             IDataTable<TBPassiveBase> talentDt = GameEntry.DataTable.GetDataTable<TBPassiveBase>();
             // Passive ids are '|' separated and each must parse as an int; an empty or non-numeric
@@ -155,6 +161,7 @@ namespace TelroDor
                 int baseId = int.Parse(a);
                 TBPassiveBase row = talentDt.GetDataRow(baseId);
                 _passiveList.Add(row);
+                _passiveBonus.Add(0);
             }
 
 
@@ -245,9 +252,11 @@ namespace TelroDor
                     // If trait and LevelInterval are both ints this division drops the remainder,
                     // so the bonus only steps up every LevelInterval levels.
                     float nums = System.Math.Min(trait / talent.LevelInterval * talent.AttributeNum, talent.MaxNum);
-                    // The passive value replaces the base field instead of adding to it, so
-                    // rerunning on each level-up does not stack.
-                    SetPropertyValue(_attribute, talent.AttributeMod, nums);
+                    // The passive value is added to the base field; the bonus added last time is
+                    // taken off first, so rerunning on each level-up does not stack.
+                    GetPropertyValue(_attribute, talent.AttributeMod, out float value);
+                    SetPropertyValue(_attribute, talent.AttributeMod, value - _passiveBonus[i] + nums);
+                    _passiveBonus[i] = nums;
                 }
             }
         }
@@ -296,14 +305,14 @@ namespace TelroDor
             if (propertyName == "MaxHp")
             {
                 float newValue = GetAttributeFieldValue("MaxHp");
-                // If max HP drops below current HP, current HP is clamped down; otherwise current
-                // HP moves by the change in max. For example, max 100 to 120 with CurHp 80 gives
+                // If max HP drops below current HP, current HP is clamped down; a rise in max adds
+                // the same amount to current HP. For example, max 100 to 120 with CurHp 80 gives
                 // CurHp 100.
                 if (CurHp > newValue)
                 {
                     CurHp = newValue;
                 }
-                else
+                else if (newValue > oldValue)
                 {
                     CurHp += newValue - oldValue;
                 }
@@ -705,7 +714,7 @@ namespace TelroDor
                 TBTalent talentUnlockInfo = dt_talent.GetDataRow(kv.Key);
                 // The talent level is a 1-based index into the '|' separated BonusValue list; a
                 // level of 0 or above the list length throws.
-                float value = float.Parse(talentUnlockInfo.BonusValue.Split('|')[kv.Value - 1]);
+                float value = float.Parse(talentUnlockInfo.BonusValue.Split('|')[kv.Value - 1], CultureInfo.InvariantCulture);
                 string property = talentUnlockInfo.BonusProp;
                 SetTalentAttribute(property, value);
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GameFramework;
 using GameFramework.DataTable;
 using UnityEngine.SceneManagement;
@@ -133,18 +134,18 @@ namespace TelroDor
                 }
 
             }
-            // Same '|' per-difficulty layout as LevelDesign; float.Parse uses the current culture,
-            // so a comma-decimal locale would read these values differently.
-            float mobMaxHp = float.Parse(_stageBaseRow.MobMaxHP.Split('|')[HardIndex]);
-            float monsterDamage = float.Parse(_stageBaseRow.MobDamage.Split('|')[HardIndex]);
-            float monsterArmor = float.Parse(_stageBaseRow.MobArmor.Split('|')[HardIndex]);
-            float monsterSpeed = float.Parse(_stageBaseRow.MobMoveSpd.Split('|')[HardIndex]);
-            float monsterResistKB = float.Parse(_stageBaseRow.ResistKnockBack.Split('|')[HardIndex]);
-            float monsterResistCold = float.Parse(_stageBaseRow.ResistCold.Split('|')[HardIndex]);
-            float monsterResistKill = float.Parse(_stageBaseRow.ResistKill.Split('|')[HardIndex]);
-            float playerSpeed = float.Parse(_stageBaseRow.PlayerSpeed.Split('|')[HardIndex]);
-            float playerHp = float.Parse(_stageBaseRow.MaxHP.Split('|')[HardIndex]);
-            float LUCK = float.Parse(_stageBaseRow.Luck.Split('|')[HardIndex]);
+            // Same '|' per-difficulty layout as LevelDesign; the values are read with the invariant
+            // culture, so a comma-decimal locale reads them the same.
+            float mobMaxHp = float.Parse(_stageBaseRow.MobMaxHP.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float monsterDamage = float.Parse(_stageBaseRow.MobDamage.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float monsterArmor = float.Parse(_stageBaseRow.MobArmor.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float monsterSpeed = float.Parse(_stageBaseRow.MobMoveSpd.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float monsterResistKB = float.Parse(_stageBaseRow.ResistKnockBack.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float monsterResistCold = float.Parse(_stageBaseRow.ResistCold.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float monsterResistKill = float.Parse(_stageBaseRow.ResistKill.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float playerSpeed = float.Parse(_stageBaseRow.PlayerSpeed.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float playerHp = float.Parse(_stageBaseRow.MaxHP.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float LUCK = float.Parse(_stageBaseRow.Luck.Split('|')[HardIndex], CultureInfo.InvariantCulture);
             _monsterAttribute = new MonsterAttribute();
             _monsterAttribute.MaxHp = mobMaxHp;
             _monsterAttribute.Damage = monsterDamage;
@@ -364,7 +365,7 @@ namespace TelroDor
             }
             else
             {
-                game.MainCamera = GameObject.Find("Camera");
+                game.MainCamera = camera2;
                 game.MainCamera.SetActive(false);
             }       
         }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using UnityEngine;
 using UnityGameFramework.Runtime;
 
@@ -215,29 +216,29 @@ namespace TelroDor
             Name = splitedString[index++];
             Icon = splitedString[index++];
             Prefab = splitedString[index++];
-            Size = float.Parse(splitedString[index++]);
-            Alpha = float.Parse(splitedString[index++]);
+            Size = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            Alpha = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
             Type = int.Parse(splitedString[index++]);
             Level = int.Parse(splitedString[index++]);
-            Xp = float.Parse(splitedString[index++]);
+            Xp = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
             Target = splitedString[index++];
-            MaxHP = float.Parse(splitedString[index++]);
-            BaseDamage = float.Parse(splitedString[index++]);
-            KnockbackRatio = float.Parse(splitedString[index++]);
-            MaxKBRatio = float.Parse(splitedString[index++]);
-            DeathKBRatio = float.Parse(splitedString[index++]);
-            MoveSpd = float.Parse(splitedString[index++]);
-            MaxSpd = float.Parse(splitedString[index++]);
-            Armor = float.Parse(splitedString[index++]);
-            ResistDebuff = float.Parse(splitedString[index++]);
-            ResistCold = float.Parse(splitedString[index++]);
-            ResistKnockBack = float.Parse(splitedString[index++]);
-            KnockBackMax = float.Parse(splitedString[index++]);
-            ResistKill = float.Parse(splitedString[index++]);
+            MaxHP = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            BaseDamage = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            KnockbackRatio = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            MaxKBRatio = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            DeathKBRatio = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            MoveSpd = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            MaxSpd = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            Armor = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            ResistDebuff = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            ResistCold = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            ResistKnockBack = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            KnockBackMax = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            ResistKill = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
             // Read as a float like its neighbours, so the cell must hold a number, not true or
             // false.
-            IsFly = float.Parse(splitedString[index++]);
-            Priority = float.Parse(splitedString[index++]);
+            IsFly = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            Priority = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
             HpScale = int.Parse(splitedString[index++]);
             // Skill cells are kept as text. An empty cell still becomes a skill entry, holding an
             // empty string.

@@ -4,6 +4,7 @@ using GameFramework.DataTable;
 using System;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using UnityEngine;
 using UnityGameFramework.Runtime;
 
@@ -87,8 +88,8 @@ namespace TelroDor
             StartLevel = int.Parse(splitedString[index++]);
             LevelInterval = int.Parse(splitedString[index++]);
             // Decimal cells: float.Parse accepts fractions here, unlike the level columns.
-            AttributeNum = float.Parse(splitedString[index++]);
-            MaxNum = float.Parse(splitedString[index++]);
+            AttributeNum = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            MaxNum = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
             Comment = splitedString[index++];
 
             GeneratePropertyArray();

@@ -4,6 +4,7 @@ using GameFramework.DataTable;
 using System;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using UnityEngine;
 using UnityGameFramework.Runtime;
 
@@ -83,8 +84,8 @@ namespace TelroDor
             m_Id = int.Parse(splitedString[index++]);
             Name = splitedString[index++];
             Icon = splitedString[index++];
-            Damage = float.Parse(splitedString[index++]);
-            Delay = float.Parse(splitedString[index++]);
+            Damage = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
+            Delay = float.Parse(splitedString[index++], CultureInfo.InvariantCulture);
             Duration = int.Parse(splitedString[index++]);
             AddAttribute = splitedString[index++];
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using GameFramework;
 using GameFramework.DataTable;
 using UnityEngine;
@@ -151,11 +152,11 @@ namespace TelroDor
             Interval = int.Parse(columnStrings[index++]);
             Num = int.Parse(columnStrings[index++]);
             MaxNum = int.Parse(columnStrings[index++]);
-            Size = float.Parse(columnStrings[index++]);
-            Chance = float.Parse(columnStrings[index++]);
+            Size = float.Parse(columnStrings[index++], CultureInfo.InvariantCulture);
+            Chance = float.Parse(columnStrings[index++], CultureInfo.InvariantCulture);
             ChanceLuck = int.Parse(columnStrings[index++]);
-            RangeMin = float.Parse(columnStrings[index++]);
-            RangeMax = float.Parse(columnStrings[index++]);
+            RangeMin = float.Parse(columnStrings[index++], CultureInfo.InvariantCulture);
+            RangeMax = float.Parse(columnStrings[index++], CultureInfo.InvariantCulture);
             Direction = columnStrings[index++];
             Lifetime = int.Parse(columnStrings[index++]);
             // LootTable and LootChance are kept as raw '|'-separated lists; DropItemFactory pairs
