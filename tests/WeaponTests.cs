@@ -345,6 +345,42 @@ namespace Tests
         }
 
         [Fact]
+        public void Level_up_draws_the_heart_and_coin_fallback_cards_by_their_weights()
+        {
+            var host = StartBattle();
+            // Nothing unlocked and the whip maxed: the cards come from the heart (rarity 3) and the coin (rarity 8).
+            Global.Instance.GetWeapons().Clear();
+            Global.Instance.GetEquips().Clear();
+            NowGameData.Instance.AddPlayerWeapon(10001, 7);
+            host.Run("tap UIMain/Test/TestBtn");
+            var firstCards = new List<int>();
+            for (int round = 0; round < 10; round++)
+            {
+                Assert.True(RunUntil(host, () => GameHost.FindActive("LevelUpPanel") != null, 5));
+                firstCards.Add(Cards()[0]);
+                host.Run("tap LevelUpPanel/ItemContent/Item(Clone)#0");
+            }
+            Assert.Contains(60006, firstCards);
+        }
+
+        [Fact]
+        public void Level_up_reroll_after_the_first_cards_used_up_the_fallback_still_deals()
+        {
+            var host = StartBattle();
+            Global.Instance.GetWeapons().Clear();
+            Global.Instance.GetEquips().Clear();
+            // Luck 4: a draw always takes the player's own unfinished whip first.
+            Hero.SetEquipmentAttribute("Luck", 3);
+            host.Run("tap UIMain/Test/TestBtn");
+            Assert.True(RunUntil(host, () => GameHost.FindActive("LevelUpPanel") != null, 5));
+            Assert.Equal(new[] { 10001, 60004, 60006 }, Cards().OrderBy(id => id));
+            AndroidActivity.RewardReady = true;
+            host.Run("tap LevelUpPanel/VideoBtn");
+            host.Run("wait 0.2");
+            Assert.Equal(new[] { 10001 }, Cards());
+        }
+
+        [Fact]
         public void Job17_a_picked_chest_opens_the_box_which_draws_rewards_and_gold_and_hands_them_over()
         {
             var host = StartBattle(resume: false);

@@ -390,7 +390,6 @@ namespace TelroDor
             }
             GameEntry.Event.Fire(this, GetWeaponAndEquipEventArgs.Create(toolSendMessages,false));
             GameEntry.Event.Fire(this, AddPlayerGoldEventArgs.Create(true, _gold));
-            isVideo = 1;
 
             #region 埋点
             IDataTable<TBItemBase> items = GameEntry.DataTable.GetDataTable<TBItemBase>();
@@ -452,7 +451,8 @@ namespace TelroDor
                 }
 
                 TBWeaponBase tempWeaponDataRow = weaponItemTable.GetDataRow(keyValPair.Key);
-                if (tempWeaponDataRow.WeaponNeed >= 0)
+                // A weapon with no evolution (WeaponNeed -1) still counts while below max level.
+                if (tempWeaponDataRow.WeaponNeed >= 0 || keyValPair.Value < int.Parse(tempWeaponDataRow.MaxLevel))
                 {
                     ToolData toolData = new ToolData();
                     toolData.ID = keyValPair.Key;
@@ -679,9 +679,9 @@ namespace TelroDor
                     for (int i = 0; i < initEquip.Count; i++)
                     {
                         TBEquipBase tempDataRow = equipItemTable.GetDataRow(initEquip[i]);
-                        // Outside "RandomOwn", the candidates come from Global's equipment list,
-                        // but only items the player owns and has not maxed are offered.
-                        if (!playerEquips.TryGetValue(initEquip[i], out int equipLevel) ||
+                        // Outside "RandomOwn", the candidates come from Global's equipment list:
+                        // owned items below max level, and new ones while fewer than six are held.
+                        if ((!playerEquips.TryGetValue(initEquip[i], out int equipLevel) && playerEquips.Count >= 6) ||
                             int.Parse(tempDataRow.MaxLevel) <= equipLevel)
                         {
                             continue;
@@ -726,10 +726,10 @@ namespace TelroDor
                     List<int> initWeapon = Global.Instance.GetWeapons();
                     for (int i = 0; i < initWeapon.Count; i++)
                     {
-                        // Stops offering weapons once the player holds more than six.
-                        if (playerWeapons.Count > 6)
+                        // Once the player holds six weapons, only owned ones are offered.
+                        if (playerWeapons.Count >= 6 && !playerWeapons.ContainsKey(initWeapon[i]))
                         {
-                            break;
+                            continue;
                         }
 
                         TBWeaponBase tempDataRow = weaponItemTable.GetDataRow(initWeapon[i]);
@@ -740,8 +740,8 @@ namespace TelroDor
                             toolData.ToolClass = 1;
                             toolData.ToolMaxLevel = int.Parse(tempDataRow.MaxLevel);
                             toolData.ToolWeight = int.Parse(tempDataRow.Rarity);
-                            // A weapon the player does not own enters at level 1, so after the
-                            // draw's increment it is granted at level 2.
+                            // A weapon the player does not own enters at level 0, so after the
+                            // draw's increment it is granted at level 1.
                             if (playerWeapons.TryGetValue(tempDataRow.Id, out int weaponLevel))
                             {
                                 toolData.ToolLevel = weaponLevel;
@@ -752,7 +752,7 @@ namespace TelroDor
                             }
                             else
                             {
-                                toolData.ToolLevel = 1;
+                                toolData.ToolLevel = 0;
                                 tempCanTools.Add(toolData);
                             }
                         }
@@ -805,9 +805,9 @@ namespace TelroDor
 
                 ToolData resultTool = new ToolData();
                 // Scans from the last entry down and picks the entry after the first running total
-                // the roll exceeds. With totals 10, 30, 60, a roll of 35 beats 30 and picks index
-                // 2, and a roll of 15 beats 10 and picks index 1. A roll that beats no total falls
-                // back to index 0.
+                // the roll reaches. With totals 10, 30, 60, a roll of 30 reaches 30 and picks index
+                // 2, and a roll of 15 reaches 10 and picks index 1. A roll that reaches no total
+                // falls back to index 0.
                 for (int i = noMaxLevel.Count - 1; i >= 0; i--)
                 {
                     if (i == 0)
@@ -815,7 +815,7 @@ namespace TelroDor
                         resultTool = noMaxLevel[0];
                     }
 
-                    if (findRandom > noMaxLevel[i].AddToolWeight)
+                    if (findRandom >= noMaxLevel[i].AddToolWeight)
                     {
                         int j = i + 1;
                         if (j >= noMaxLevel.Count)
@@ -837,8 +837,10 @@ namespace TelroDor
             else
             {
                 // An empty pool yields a default ToolData, whose ToolClass matches neither the
-                // weapon nor the equipment branch.
-                return new ToolData();
+                // weapon nor the equipment branch, at the level 1 a drawn item gets.
+                ToolData defaultTool = new ToolData();
+                defaultTool.ToolLevel = 1;
+                return defaultTool;
             }
         }
 

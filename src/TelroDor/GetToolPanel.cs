@@ -212,8 +212,8 @@ namespace TelroDor
         {
             int length =tools.Length;
 
-            // The index runs from 1 to length inclusive, skipping element 0 as the comment notes.
-            int selectPic = Random.Range(1 ,length+1);//这里随机拿的图片的目录是01开头
+            // The index runs over the whole array, from 0 to length - 1.
+            int selectPic = Random.Range(0 ,length);//这里随机拿的图片的目录是01开头
 
             string resourceName = tools[selectPic];
 

@@ -123,14 +123,16 @@ namespace TelroDor
 			}
 			_player=scene.GetPlayer();
 			var dataTableItmeBase=GameEntry.DataTable.GetDataTable<TBItemBase>();
-			// Seeds the gold and consumable entries as a fallback pool. Money's weight is stored
-			// cumulatively on top of gold's weight.
+			// Seeds the gold and consumable entries as a fallback pool. Money's running total is
+			// stored cumulatively on top of gold's weight.
 			var gold=new ToolData();
 			gold.ID=dataTableItmeBase.GetDataRow(60004).Id;
 			gold.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60004).Rarity);
+			gold.AddToolWeight=gold.ToolWeight;
 			var money=new ToolData();
 			money.ID=dataTableItmeBase.GetDataRow(60006).Id;
-			money.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60006).Rarity)+gold.ToolWeight;
+			money.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60006).Rarity);
+			money.AddToolWeight=money.ToolWeight+gold.ToolWeight;
 			_chickenAndGold.Add(gold);
 			_chickenAndGold.Add(money);
 			RefreshToolData();	
@@ -1092,6 +1094,11 @@ namespace TelroDor
 					toolWeight.Add(_chickenAndGold[i]);
 				}
 				_chickenAndGold.Clear();
+			}
+			// With the shared list already used up, nothing is left to draw: 0 means no pick.
+			if(toolWeight.Count==0)
+			{
+				return 0;
 			}
 			int toolId=0;
 			// Picks by cumulative weight: each entry's AddToolWeight is a running total, so a roll
