@@ -105,6 +105,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Quitting_while_the_xp_bar_fills_to_a_level_up_closes_the_hud_without_an_error()
+        {
+            var host = Battle();
+            var errors = new System.Collections.Generic.List<string>();
+            Action<string, string, LogType> log = (c, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(c); };
+            Engine.LogReceived += log;
+            Do(host, "tap UIMain/Test/TestBtn");
+            // The bar's next poll starts its 0.2 s fill to the level-up; quit while it runs.
+            for (int i = 0; i < 10 && TestGame.Find<Text>("UIMain/Top/SliderValue").text == "0%"; i++)
+            {
+                Do(host, "wait 0.03");
+            }
+            Do(host, "tap UIMain/Top/StopBtn");
+            Do(host, "wait 0.03");
+            Do(host, "tap PausePanel/QuitBtn");
+            host.Run("wait 0.3");
+            Engine.LogReceived -= log;
+            Assert.NotNull(GameHost.FindActive("SettlePanel"));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
         public void Music_switched_off_in_battle_stays_off_in_the_menu()
         {
             var host = Battle();

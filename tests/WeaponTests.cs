@@ -124,6 +124,37 @@ namespace Tests
             Assert.True(TheGame.GetScene().GetAllDropItem().Count + Global.Instance.GetDropsList().Count > 0);
         }
 
+        [Fact]
+        public void A_damage_number_rises_its_full_half_second_when_its_copy_comes_back_within_a_second()
+        {
+            var host = StartBattle();
+            // The tome 50002 at level 5 (cooldown -40%): the whip strikes every 0.81 s, so a strike
+            // takes up a number that the strike before showed and recycled.
+            Hero.SetEquipmentAttribute("Cooldown", -0.4f);
+            Hero.SetEquipmentAttribute("Armor", 1000);
+            var shownAt = new Dictionary<GameObject, float>();
+            var shortest = float.MaxValue;
+            for (int i = 0; i < 1200; i++)
+            {
+                host.Run("wait 0.03");
+                host.Run("tap LevelUpPanel/ItemContent/Item(Clone)#0");
+                host.Run("tap BoxPanel/Bg1/LostBtn");
+                host.Run("tap BoxPanel/Bg2");
+                foreach (var go in Engine.SceneObjects.Where(go => go.name == "DamageText"))
+                {
+                    if (go.activeSelf && !shownAt.ContainsKey(go))
+                    {
+                        shownAt[go] = Time.time;
+                    }
+                    else if (!go.activeSelf && shownAt.Remove(go, out var from))
+                    {
+                        shortest = Math.Min(shortest, Time.time - from);
+                    }
+                }
+            }
+            Assert.InRange(shortest, 0.45f, 1f);
+        }
+
         [Theory]
         [InlineData(20001)] [InlineData(10002)] [InlineData(10003)] [InlineData(10004)] [InlineData(20004)] [InlineData(10005)]
         [InlineData(10006)] [InlineData(10007)] [InlineData(20007)] [InlineData(10008)] [InlineData(20008)] [InlineData(10009)]

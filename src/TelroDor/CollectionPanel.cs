@@ -152,10 +152,13 @@ namespace TelroDor
 
             if (tempSprite != null)
             {
-
-                data.Node.sprite = tempSprite;
-                data.Node.SetNativeSize();
-                data.Node.transform.localScale = data.Double;
+                // A detail icon that arrives after another entry was chosen is only cached.
+                if (data.Node != Icon || data.Name == _chooseData.IconName)
+                {
+                    data.Node.sprite = tempSprite;
+                    data.Node.SetNativeSize();
+                    data.Node.transform.localScale = data.Double;
+                }
 
                 // Another load may have cached the same name meanwhile; Add would throw on a
                 // duplicate key.

@@ -209,10 +209,9 @@ namespace TelroDor
                         continue;
                     }
 
-                    // For an owned talent the price at the current level is checked, and gold must
-                    // be strictly greater. For example, gold of 200 against a price of 200 does
-                    // not show the badge.
-                    if (gold > int.Parse(prices[level]))
+                    // For an owned talent the price at the current level is checked; gold that
+                    // covers it, equality included, shows the badge, as StrongerPanel allows.
+                    if (gold >= int.Parse(prices[level]))
                     {
                         havePoint = true;
                         break;

@@ -333,11 +333,10 @@ namespace TelroDor
                                 Global.Instance.AddAchievementID(achievements[i].Id, false);
                             }
                         }
-                        // This check runs even when the weapon-level check above already matched,
-                        // so one Type 3 achievement can be added twice to _unlockAchievements. It
-                        // would then show, animate and be reported twice. Type 3 also assumes
-                        // RequireTarget parses as an int and names a row in the weapon table.
-                        if (playerWeapon.ContainsKey(weapon.EvolveTo))
+                        // Holding the evolved weapon also counts, unless the level check above
+                        // already added the achievement. Type 3 also assumes RequireTarget parses
+                        // as an int and names a row in the weapon table.
+                        if (!_unlockAchievements.Contains(achievements[i].Id) && playerWeapon.ContainsKey(weapon.EvolveTo))
                         {
                             _unlockAchievements.Add(achievements[i].Id);
                             Global.Instance.AddAchievementID(achievements[i].Id, false);

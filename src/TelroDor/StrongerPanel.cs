@@ -157,6 +157,8 @@ namespace TelroDor
             }
             _golds = Global.Instance.GetPlayerGold;
             PlayerGold.text = _golds.ToString();
+            // Reset on every open, so the selection below stays silent after a reopen too.
+            _isDefault = true;
             // Selects the first row by simulating its click. This needs at least one talent with a
             // non-zero section, or _items[0] throws.
             _items[0].ItemEntity.GetComponent<Button>().onClick.Invoke();

@@ -74,7 +74,10 @@ namespace TelroDor
             GameEntry.Event.Unsubscribe(HpChangeEvent.EventId, OnHpChanged);
             GameEntry.Event.Unsubscribe(AddPlayerEvent.EventId, OnAddPlayer);
             // _pool exists only after OnAddPlayer has run.
-            _pool.Destroy();
+            if (_pool != null)
+            {
+                _pool.Destroy();
+            }
             base.OnClose(isShutdown, userData);
         }
 
@@ -147,7 +150,7 @@ namespace TelroDor
             RectTransform rt = go.GetComponent<RectTransform>();
             rt.anchoredPosition3D = new Vector3(localPos.x, localPos.y, 0);
             Animator anim = go.GetComponent<Animator>();
-            if (!ev.IsCurl)
+            if (!ev.IsCirt)
             {
                 anim.Play("Tex_Nomal", 0, 0);
             }
@@ -167,19 +170,19 @@ namespace TelroDor
             // 判断是否暴击
             float scale = ev.IsCirt==true ?1.8f: 1.2f;
             go.transform.DOScale(scale, 0.4f);
-            rt.DOLocalMoveY(localPos.y + 10, 0.5f).SetEase(Ease.OutCubic).OnComplete(() => 
+            Tween move = rt.DOLocalMoveY(localPos.y + 10, 0.5f).SetEase(Ease.OutCubic).OnComplete(() => 
             {
                 _pool.Recycle(go);
             });
-            // Recycles after 1 second as a fallback to the 0.5-second tween, so the object can be
-            // recycled twice.
-            StartCoroutine(Recycle(go));
+            // Completes the 0.5-second move after 1 second as a fallback, so its callback recycles
+            // the object once, and a finished move leaves a reused object alone.
+            StartCoroutine(Recycle(move));
         }
 
-        IEnumerator Recycle(GameObject go)
+        IEnumerator Recycle(Tween move)
         {
             yield return new WaitForSeconds(1);
-            _pool.Recycle(go);
+            move.Kill(true);
         }
         private void RefreshHp(object sender, GameFramework.Event.GameEventArgs e)
         {

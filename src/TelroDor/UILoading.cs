@@ -42,6 +42,8 @@ namespace TelroDor
 
         public void OnMainUIOpened(object sender, GameFramework.Event.GameEventArgs e)
         {
+            // The splash hides once, so later menu opens no longer reach this object.
+            GameEntry.Event.Unsubscribe(LoadStartGameOkEventArgs.EventId, OnMainUIOpened);
             gameObject.SetActive(false);
         }
     }

@@ -99,6 +99,7 @@ namespace TelroDor
         private Joystick _joystick;
         private float _sliderRefreshTime;
         private bool _isRefresh;
+        private Tween _levelUpTween;
         private List<MainToolData> _playerTool;
 
         public Button ShiftButton;
@@ -517,7 +518,7 @@ namespace TelroDor
                         // Polling stops until this tween completes. Other tweens in this method
                         // leave _isRefresh true, so polling continues during them.
                         _isRefresh = false;
-                        DOTween.To(delegate (float tweenValue) 
+                        _levelUpTween = DOTween.To(delegate (float tweenValue) 
                         {
                             ExpSlider.value = tweenValue;
                             recordValue = tweenValue;
@@ -529,6 +530,7 @@ namespace TelroDor
                             JumpLevelUp();
                             recordValue = 0;
                             ExpSlider.value = 0;
+                            SliderValue.text = "0%";
                             // Leftover experience, such as the 10 in the example, is drawn on the
                             // next poll from zero. Enough leftover for another level repeats the
                             // whole cycle.
@@ -567,6 +569,8 @@ namespace TelroDor
             GameEntry.Event.Unsubscribe(CanOpenPanelEventArgs.EventId, OpenPanel);
             GameEntry.Event.Unsubscribe(CloseMusicEventArgs.EventId, CloseToolMusic);
             CleanEntity();
+            // A level-up tween still running would complete on the closed HUD without its player.
+            _levelUpTween?.Kill();
             _player = null;
             // Stops any looping tool track so it does not outlive the HUD.
             GameEntry.Sound.StopSound(_ToolMusicId);
