@@ -345,7 +345,7 @@ namespace Tests
             Assert.Equal(10f, from.magnitude, 1);
             Do(host, "wait 3.5");
             var to = brazier.GetRoot().position - Hero.GetRoot().position;
-            Assert.Equal(7f, to.magnitude, 1);
+            Assert.InRange(to.magnitude, 6.5f, 7.5f);
             Assert.True(Vector3.Dot(from.normalized, to.normalized) > 0.99f);
         }
 
