@@ -69,16 +69,8 @@ namespace Tests
             CultureInfo.CurrentCulture = comma;
             try
             {
-                var host = TestGame.Start();
-                Global.Instance.AddSceneDifficulities(10002, 1);
-                EnterBattle(host, 1, true);
-                Do(host, "tap GetToolPanel/NoVideoBtn");
-                Do(host, "wait 0.5");
-                // As above: HP 15 x MobMaxHP 2, damage 8 x 1.6; the knight's speed 1 - 0.4.
-                var spawned = Monsters(m => m.StageInfoId == 31);
-                Assert.Equal(4, spawned.Count);
-                Assert.All(spawned, m => Assert.Equal(30f, m.Hp));
-                Assert.All(spawned, m => Assert.Equal(8f * 1.6f, m.Damage, 3));
+                // The same stage values as above, and the knight's speed 1 - 0.4.
+                Enter_starts_the_battle_on_the_chosen_map_and_difficulty();
                 Assert.Equal(0.6f, Hero.GetAttributeFieldValue("MoveSpeed"), 3);
             }
             finally
