@@ -16,7 +16,7 @@ public class AttackRound : MonoBehaviour
 
     private int atkTimes;
     //玩家位置
-    private Transform playerTransr;
+    private Transform playerTrans;
     private TelroDor.Player player;
     //攻击数据
     public List<AttackStruct> AttackDatas = new List<AttackStruct>();
@@ -59,7 +59,7 @@ public class AttackRound : MonoBehaviour
         time = DateTime.UtcNow;
         var mp = (TelroDor.ProcedureMain)TelroDor.GameEntry.Procedure.CurrentProcedure;
         player = mp.GetGame().GetScene().GetPlayer();
-        playerTransr = player.GetRoot();
+        playerTrans = player.GetRoot();
         // The list is reused on later rounds rather than reallocated.
         if (checks == null)
         {
@@ -261,7 +261,7 @@ public class AttackRound : MonoBehaviour
         {
             if(i == 0)
             {
-                pos[i] = playerTransr.position +Vector3.up* 0.2f;
+                pos[i] = playerTrans.position +Vector3.up* 0.2f;
             }
             else
             {
@@ -270,7 +270,7 @@ public class AttackRound : MonoBehaviour
         }
         // Start facing from the sign of the player's x scale; each strike then flips it so
         // successive lashes alternate sides.
-        faceFor = Mathf.Sign(playerTransr.localScale.x) >= 0 ? 1 : -1;
+        faceFor = Mathf.Sign(playerTrans.localScale.x) >= 0 ? 1 : -1;
     }
 
     /// <summary>
@@ -363,12 +363,12 @@ public class AttackRound : MonoBehaviour
         if (trans != null)
         {
             var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform, true);
-            Vector3 dir = (trans.position - playerTransr.position).normalized;
+            Vector3 dir = (trans.position - playerTrans.position).normalized;
             var go = p.Spawn();
-            go.transform.position = playerTransr.position + dir * 0.05f;
+            go.transform.position = playerTrans.position + dir * 0.05f;
             // Vector3.Angle is unsigned (0 to 180), so the sign comes from whether the target is
             // above or below the player.
-            int y = trans.position.y >= playerTransr.position.y ? 1: -1;
+            int y = trans.position.y >= playerTrans.position.y ? 1: -1;
             go.transform.eulerAngles = new Vector3(0, 0, Vector3.Angle(Vector3.right,dir) * y);
             go.transform.localScale = Vector3.one * weapon.Area * player.GetAttributeFieldValue("Area");
             var ck = go.GetComponent<Check>();
@@ -411,7 +411,7 @@ public class AttackRound : MonoBehaviour
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform, true);
         var go = p.Spawn();
         // A zero move vector falls back to facing right so the angle below is defined.
-        Vector2 vt = TelroDor.Player.vector2;
+        Vector2 vt = TelroDor.Player.moveDirection;
         if (vt == Vector2.zero)
         {
             vt = Vector2.right;
@@ -455,7 +455,7 @@ public class AttackRound : MonoBehaviour
         go.transform.eulerAngles = new Vector3(0, 0, y);
         // Random offset of up to 0.3 along the strike's local up axis, perpendicular to its flight
         // direction.
-        go.transform.position = playerTransr.position + go.transform.up * UnityEngine.Random.Range(-0.3f, 0.3f);
+        go.transform.position = playerTrans.position + go.transform.up * UnityEngine.Random.Range(-0.3f, 0.3f);
         go.transform.localScale = Vector3.one * weapon.Area * player.GetAttributeFieldValue("Area");
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
@@ -495,7 +495,7 @@ public class AttackRound : MonoBehaviour
         var go = p.Spawn();
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
-        faceFor = Mathf.Sign(playerTransr.localScale.x) >= 0 ? 1 : -1;
+        faceFor = Mathf.Sign(playerTrans.localScale.x) >= 0 ? 1 : -1;
         // Drop points march sideways by one unit per strike in the facing direction, with up to
         // 0.5 random jitter, starting 6 above the origin; the Check receives this as its start
         // point.
@@ -536,12 +536,12 @@ public class AttackRound : MonoBehaviour
         TelroDor.Game.PlaySound("UI", 20);
         // Spreads the strikes evenly around a circle: with Amount 4 the angles are 0, 90, 180 and
         // 270.
-        float f_age = (360f / Amount) * atkTimes;
+        float angle = (360f / Amount) * atkTimes;
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, 20, TelroDor.Scene.Pool.transform, true);
         var go = p.Spawn();
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
-        ck.Init(this, f_age);
+        ck.Init(this, angle);
         checks.Add(ck);
         atkTimes++;
     }
@@ -581,7 +581,7 @@ public class AttackRound : MonoBehaviour
         var dir = Vector3.right;
         if (trans != null)
         {
-            dir = trans.position - playerTransr.position;
+            dir = trans.position - playerTrans.position;
         }
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform);
         var go = p.Spawn();
@@ -617,7 +617,7 @@ public class AttackRound : MonoBehaviour
     private void ShowAttack10006()
     {
 
-        float f_age = (360f / Amount) * atkTimes;
+        float angle = (360f / Amount) * atkTimes;
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform);
         var go = p.Spawn();
         go.transform.eulerAngles = Vector3.one;
@@ -625,7 +625,7 @@ public class AttackRound : MonoBehaviour
         go.transform.position = Vector3.zero;
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
-        ck.Init(this, f_age);
+        ck.Init(this, angle);
         checks.Add(ck);
         atkTimes++;
     }
@@ -662,11 +662,11 @@ public class AttackRound : MonoBehaviour
             while (atkTimes < Amount)
             {
                 var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform, true);
-                Vector3 dir = (trans.position - playerTransr.position).normalized;
+                Vector3 dir = (trans.position - playerTrans.position).normalized;
                 var go = p.Spawn();
-                int y = trans.position.y >= playerTransr.position.y ? 1 : -1;
+                int y = trans.position.y >= playerTrans.position.y ? 1 : -1;
                 go.transform.eulerAngles = new Vector3(0, 0, Vector3.Angle(Vector3.right, dir) * y);
-                go.transform.position = playerTransr.position + dir * 0.05f;
+                go.transform.position = playerTrans.position + dir * 0.05f;
                 // Strikes alternate sides of the aim line: strike 0 is centred, 1 and 2 sit one
                 // step up and down, 3 and 4 two steps, each 0.05 apart and fanned by 4 degrees per
                 // step; earlier strikes also start further ahead along the aim.
@@ -692,7 +692,7 @@ public class AttackRound : MonoBehaviour
 
 
 
-    Vector3 tagPos;
+    Vector3 targetPos;
     /// <summary>
     /// The target is fixed for the whole round; a second random pick may return a different monster
     /// from the null check, and a null there would throw.
@@ -701,11 +701,11 @@ public class AttackRound : MonoBehaviour
     {
         if (GetRandomMonsterTrans() != null)
         {
-            tagPos = GetRandomMonsterTrans().position;
+            targetPos = GetRandomMonsterTrans().position;
         }
         else
         {
-            tagPos = playerTransr.position + Vector3.right;
+            targetPos = playerTrans.position + Vector3.right;
         }
     }
     private void Do20007()
@@ -714,11 +714,11 @@ public class AttackRound : MonoBehaviour
         {
             if (elapseTime == 0)
             {
-                ShowAttack20007(tagPos);
+                ShowAttack20007(targetPos);
             }
             else if (atkTimes <= (int)(elapseTime / weapon.Interval))
             {
-                ShowAttack20007(tagPos);
+                ShowAttack20007(targetPos);
             }
         }
 
@@ -734,11 +734,11 @@ public class AttackRound : MonoBehaviour
 
         TelroDor.Game.PlaySound("UI", 16);
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform, true);
-        Vector3 dir = (pos - playerTransr.position).normalized;
+        Vector3 dir = (pos - playerTrans.position).normalized;
         var go = p.Spawn();
-        int y = pos.y >= playerTransr.position.y ? 1 : -1;
+        int y = pos.y >= playerTrans.position.y ? 1 : -1;
         go.transform.eulerAngles = new Vector3(0, 0, Vector3.Angle(Vector3.right, dir) * y);
-        go.transform.position = playerTransr.position + dir * 0.05f;
+        go.transform.position = playerTrans.position + dir * 0.05f;
         // Same alternating fan as 10007 but 10 degrees per step and no forward stagger, one strike
         // per Interval.
         int x = atkTimes % 2 == 0 ? 1 : -1;
@@ -763,7 +763,7 @@ public class AttackRound : MonoBehaviour
     {
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 1, 1, TelroDor.Scene.Pool.transform);
         var go = p.Spawn();
-        go.transform.SetParent(playerTransr);
+        go.transform.SetParent(playerTrans);
         go.transform.localPosition = Vector3.zero;
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
@@ -807,12 +807,12 @@ public class AttackRound : MonoBehaviour
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform, true);
         // Each drop targets a point 1.8 from the player at -30 degrees times the index from
         // ShengShuiCheck.GetIndex(), so successive indices step clockwise around the player.
-        float Xposition = 1.8f * Mathf.Cos(-30 * ShengShuiCheck.GetIndex() * Mathf.Deg2Rad) + playerTransr.position.x;
-        float Yposition = 1.8f * Mathf.Sin(-30 * ShengShuiCheck.GetIndex() * Mathf.Deg2Rad) + playerTransr.position.y;
+        float Xposition = 1.8f * Mathf.Cos(-30 * ShengShuiCheck.GetIndex() * Mathf.Deg2Rad) + playerTrans.position.x;
+        float Yposition = 1.8f * Mathf.Sin(-30 * ShengShuiCheck.GetIndex() * Mathf.Deg2Rad) + playerTrans.position.y;
         var dir = new Vector3(Xposition, Yposition);
         var go = p.Spawn();
         // Spawned 8 above the player; the Check receives the ground target as dir.
-        go.transform.position = playerTransr.position + Vector3.up * 8;
+        go.transform.position = playerTrans.position + Vector3.up * 8;
         go.transform.localScale = Vector3.one * weapon.Area * player.GetAttributeFieldValue("Area");
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
@@ -963,7 +963,7 @@ public class AttackRound : MonoBehaviour
         TelroDor.Game.PlaySound("UI", 24);
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 1, 1, TelroDor.Scene.Pool.transform);
         var go = p.Spawn();
-        go.transform.position = playerTransr.position;
+        go.transform.position = playerTrans.position;
         go.GetComponentInChildren<Animator>().Play("WuMangXing", 0, 0);
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
@@ -1009,7 +1009,7 @@ public class AttackRound : MonoBehaviour
             _dir = Vector3.right;
             if (trans != null)
             {
-                _dir = (trans.position - playerTransr.position).normalized;
+                _dir = (trans.position - playerTrans.position).normalized;
             }
         }
         else
@@ -1057,7 +1057,7 @@ public class AttackRound : MonoBehaviour
         TelroDor.Game.PlaySound("UI", 19);
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform);
         var go = p.Spawn();
-        go.transform.position = playerTransr.position + Vector3.up * 8;
+        go.transform.position = playerTrans.position + Vector3.up * 8;
         go.transform.localScale = Vector3.one * weapon.Area * player.GetAttributeFieldValue("Area");
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
@@ -1078,7 +1078,7 @@ public class AttackRound : MonoBehaviour
         Transform result = null;
         while (area < 8)
         {
-            var colliders = Physics2D.OverlapCircle(playerTransr.position, area, 1 << LayerMask.NameToLayer("Monster"));
+            var colliders = Physics2D.OverlapCircle(playerTrans.position, area, 1 << LayerMask.NameToLayer("Monster"));
             if (colliders != null)
             {
                 result = colliders.transform;
@@ -1096,7 +1096,7 @@ public class AttackRound : MonoBehaviour
     {
         float area = 6;
         Transform result = null;
-        var colliders = Physics2D.OverlapCircleAll(playerTransr.position, area, 1 << LayerMask.NameToLayer("Monster"));
+        var colliders = Physics2D.OverlapCircleAll(playerTrans.position, area, 1 << LayerMask.NameToLayer("Monster"));
         if (colliders != null && colliders.Length > 0)
         {
             result = colliders[UnityEngine.Random.Range(0, colliders.Length)].transform;
@@ -1111,7 +1111,7 @@ public class AttackRound : MonoBehaviour
     Transform[] GetRandomMonsterTransByScreenBox(int count)
     {
         Transform[] result = null;
-        Collider2D[] colliders = Physics2D.OverlapBoxAll(playerTransr.position, player.screenBox, 0, 1 << LayerMask.NameToLayer("Monster"));
+        Collider2D[] colliders = Physics2D.OverlapBoxAll(playerTrans.position, player.screenBox, 0, 1 << LayerMask.NameToLayer("Monster"));
         if (colliders != null && colliders.Length > 0)
         {
             if (colliders.Length <= count)

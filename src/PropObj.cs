@@ -14,7 +14,7 @@ public class PropObj : MonoBehaviour
     float elapseTime = 0;
     Player player;
 
-    Transform playerTransr;
+    Transform playerTrans;
 
     [Serializable]
     public class PropStruct
@@ -43,7 +43,7 @@ public class PropObj : MonoBehaviour
         duration = 0;
         ProcedureMain procedureMain = GameEntry.Procedure.CurrentProcedure as ProcedureMain;
         player = procedureMain.GetGame().GetScene().GetPlayer();
-        playerTransr = player.GetRoot();
+        playerTrans = player.GetRoot();
 
         elapseTime = 0;
 
@@ -76,7 +76,7 @@ public class PropObj : MonoBehaviour
     private void Init40001()
     {
         showObj = Instantiate(_prop.prefab);
-        showObj.transform.position = playerTransr.position;
+        showObj.transform.position = playerTrans.position;
         showObj.transform.localScale = Vector3.one;
         // The bomb only waits 0.3 s. Its kill happens in OnUpdate once duration has passed.
         duration = 0.3f;
@@ -85,7 +85,7 @@ public class PropObj : MonoBehaviour
     private void Init40002()
     {
         showObj = Instantiate(_prop.prefab);
-        showObj.transform.position = playerTransr.position;
+        showObj.transform.position = playerTrans.position;
         // Setting localPosition right after position overwrites it. The position is then followed
         // each frame in OnUpdate.
         showObj.transform.localPosition = Vector3.zero;
@@ -107,7 +107,7 @@ public class PropObj : MonoBehaviour
     private void Init40005()
     {
         showObj = Instantiate(_prop.prefab);
-        showObj.transform.position = playerTransr.position;
+        showObj.transform.position = playerTrans.position;
         showObj.transform.localPosition = Vector3.zero;
         showObj.transform.localScale = Vector3.one * player.GetAttributeFieldValue("Area");
         duration = tBSpecialItemBase.Duration * player.GetAttributeFieldValue("Duration");
@@ -128,7 +128,7 @@ public class PropObj : MonoBehaviour
                     case 40001: //炸弹
                         // Only monsters inside the player's screen box are hit. Those with a
                         // nonzero ResistKill survive.
-                        Collider2D[] cl = Physics2D.OverlapBoxAll(playerTransr.position, player.screenBox,  0,
+                        Collider2D[] cl = Physics2D.OverlapBoxAll(playerTrans.position, player.screenBox,  0,
                             1 << LayerMask.NameToLayer("Monster"));
                         if (cl != null)
                         {
@@ -180,7 +180,7 @@ public class PropObj : MonoBehaviour
                     case 40001: //炸弹
                         break;
                     case 40002: //冰冻
-                        showObj.transform.position = playerTransr.position;
+                        showObj.transform.position = playerTrans.position;
                         player.frozenProp = true;
                         break;
                     case 40003: //全屏炸弹
@@ -188,18 +188,18 @@ public class PropObj : MonoBehaviour
                     case 40004: //跟踪爆炸
                         break;
                     case 40005: //跟踪炸弹
-                        showObj.transform.position = playerTransr.position;
+                        showObj.transform.position = playerTrans.position;
 
-                        // Until a monster is found, the flame aims along Player.vector2.
+                        // Until a monster is found, the flame aims along Player.moveDirection.
                         if (dir == Vector2.zero)
                         {
-                            dir = Player.vector2;
+                            dir = Player.moveDirection;
                         }
 
                         Transform finalMonster = GetNearestMonsterTrans();
                         if (finalMonster!=null)
                         {
-                            dir =  (Vector2)(finalMonster.position - playerTransr.position);
+                            dir =  finalMonster.position - playerTrans.position;
                         }
                         
                         float angle = Vector3.Angle(Vector3.right, dir);
@@ -239,7 +239,7 @@ public class PropObj : MonoBehaviour
         Transform monster = null;
         while (r < 8f)
         {
-            Collider2D cl =  Physics2D.OverlapCircle(playerTransr.position, r, 1 << LayerMask.NameToLayer("Monster"));
+            Collider2D cl =  Physics2D.OverlapCircle(playerTrans.position, r, 1 << LayerMask.NameToLayer("Monster"));
             if (cl!=null)
             {
                 monster = cl.transform;

@@ -14,9 +14,9 @@ public class ShanDianCheck : Check
     private List<GameObject> hitObjs = new List<GameObject>();
     private Transform playerTrans;
 
-    private new Animator animator;
+    private Animator animator;
 
-    private new GameObject parent;
+    private GameObject parent;
 
     private void Awake()
     {

@@ -13,7 +13,7 @@ public class WuMangXingCheck : Check
 
     private bool flag = false;
 
-    private Transform playerTransr;
+    private Transform playerTrans;
 
     private void Awake()
     {
@@ -29,7 +29,7 @@ public class WuMangXingCheck : Check
 
         ProcedureMain procedure = (ProcedureMain)GameEntry.Procedure.CurrentProcedure;
         player = procedure.GetGame().GetScene().GetPlayer();
-        playerTransr = player.GetRoot();
+        playerTrans = player.GetRoot();
 
         // Critical times Luck is the chance of the flag, which is passed to Death and also decides
         // whether drop items are swept.
@@ -83,7 +83,7 @@ public class WuMangXingCheck : Check
 
     private Collider2D[] GetAllTransByScreenBox(int layerMask)
     {
-        return Physics2D.OverlapBoxAll(playerTransr.position, player.screenBox, 0, layerMask);
+        return Physics2D.OverlapBoxAll(playerTrans.position, player.screenBox, 0, layerMask);
     }
 
     protected override void Recycle()

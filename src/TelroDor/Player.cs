@@ -37,7 +37,7 @@ namespace TelroDor
         /// area-refresh event.
         /// </summary>
         private float _areaBase;
-        private Animator _animaton;
+        private Animator _animator;
         private int _tid;
         private bool _isStop;
         public bool IsLoaded
@@ -53,10 +53,10 @@ namespace TelroDor
         /// <summary>
         /// Id of the once-per-second recovery timer, kept so Destroy can cancel it.
         /// </summary>
-        private int _recorvyTimerId;
+        private int _recoveryTimerId;
 
         private SPool _ghostPool;
-        public static Vector2 vector2;
+        public static Vector2 moveDirection;
         public HeroWeapons heroWeapons;
 
         public bool IsDead { get; private set; }
@@ -120,7 +120,7 @@ namespace TelroDor
 
         public void LevelUp()
         {
-            CalacTalent();
+            CalculateTalent();
         }
 
         /// <summary>
@@ -156,9 +156,9 @@ namespace TelroDor
             // Passive ids are '|' separated and each must parse as an int; an empty or non-numeric
             // entry makes int.Parse throw and stops initialisation.
             string[] passiveIds = attributeRow.Passive.Split('|');
-            foreach (string a in passiveIds)
+            foreach (string passiveId in passiveIds)
             {
-                int baseId = int.Parse(a);
+                int baseId = int.Parse(passiveId);
                 TBPassiveBase row = talentDt.GetDataRow(baseId);
                 _passiveList.Add(row);
                 _passiveBonus.Add(0);
@@ -170,7 +170,7 @@ namespace TelroDor
             // 当前生命值 = PlayerBase.MaxHp * 血量属性*被动*特质*装备
             CurHp = GetAttributeFieldValue("MaxHp");
             // Repeating one-second timer that only stops when Destroy cancels it by id.
-            _recorvyTimerId = TimerManager.Instance.AddTimer(1f, 0, 1f, () =>
+            _recoveryTimerId = TimerManager.Instance.AddTimer(1f, 0, 1f, () =>
             {
                 // 每秒回复
                 Recovery();
@@ -238,7 +238,7 @@ namespace TelroDor
         /// <summary>
         /// 根据角色被动计算特质带来的属性变化
         /// </summary>
-        private void CalacTalent()
+        private void CalculateTalent()
         {
             // Each passive gives nothing until Level is greater than StartLevel.
             for (int i = 0; i < _passiveList.Count; i++)
@@ -251,12 +251,12 @@ namespace TelroDor
                 {
                     // If trait and LevelInterval are both ints this division drops the remainder,
                     // so the bonus only steps up every LevelInterval levels.
-                    float nums = System.Math.Min(trait / talent.LevelInterval * talent.AttributeNum, talent.MaxNum);
+                    float bonus = System.Math.Min(trait / talent.LevelInterval * talent.AttributeNum, talent.MaxNum);
                     // The passive value is added to the base field; the bonus added last time is
                     // taken off first, so rerunning on each level-up does not stack.
                     GetPropertyValue(_attribute, talent.AttributeMod, out float value);
-                    SetPropertyValue(_attribute, talent.AttributeMod, value - _passiveBonus[i] + nums);
-                    _passiveBonus[i] = nums;
+                    SetPropertyValue(_attribute, talent.AttributeMod, value - _passiveBonus[i] + bonus);
+                    _passiveBonus[i] = bonus;
                 }
             }
         }
@@ -326,34 +326,34 @@ namespace TelroDor
         /// <returns></returns>
         public float GetAttributeFieldValue(string propertyName)
         {
-            GetPropertyValue(_attribute, propertyName, out float value_1);
-            GetPropertyValue(_talentAttribute, propertyName, out float value_2);
-            GetPropertyValue(_equipAttribute, propertyName, out float value_3);
-            GetPropertyValue(_stageAttribute, propertyName, out float value_4);
+            GetPropertyValue(_attribute, propertyName, out float baseValue);
+            GetPropertyValue(_talentAttribute, propertyName, out float talentValue);
+            GetPropertyValue(_equipAttribute, propertyName, out float equipValue);
+            GetPropertyValue(_stageAttribute, propertyName, out float stageValue);
             // 一定程度上需要1乘，比方说equip = 0，为了不让equip这个条件吃掉乘法，就限定一下equip，当然这里也可以用三元也可以。
             // 血量默认值原本为0，因为基础血量=百分比属性 * 这个默认值，所以要设置一下默认值为1
             // 其他值都是纯加法，所以不会影响
             // 这样判断和三元差不多，只不过一个是临时变量判断，一个是使用本身变量判断
             if (propertyName == "MaxHp")
             {
-                value_2 = value_2 == 0 ? 1 : value_2;
-                value_3 = value_3 == 0 ? 1 : value_3;
-                value_4 = value_4 == 0 ? 1 : value_4;
+                talentValue = talentValue == 0 ? 1 : talentValue;
+                equipValue = equipValue == 0 ? 1 : equipValue;
+                stageValue = stageValue == 0 ? 1 : stageValue;
                 // Example: base field 20 with talent 1.1 and equipment and stage at 0 gives
                 // (100+20)*1.1*1*1 = 132.
-                return  (100+value_1) * value_2 * value_3 * value_4;
+                return  (100+baseValue) * talentValue * equipValue * stageValue;
             }
             else if (propertyName == "Armor" || propertyName == "Recovery" || propertyName == "Amount"
                 || propertyName == "Revive" || propertyName == "Reroll" || propertyName == "Skip")
             {
                 // 以上属性应该是直接相加
-                return value_1 + value_2 + value_3 + value_4;
+                return baseValue + talentValue + equipValue + stageValue;
             }
             else
             {
                 // Multiplier stats start from 1, so all layers at 0 gives 1 (no change) and 0.2 in
                 // total gives 1.2.
-                return 1 + value_1 + value_2 + value_3 + value_4;
+                return 1 + baseValue + talentValue + equipValue + stageValue;
             }
 
         }
@@ -382,14 +382,12 @@ namespace TelroDor
 
         public string PlayerAttributeToJson()
         {
-            string json = _attribute.ToJson();
-            return json;
+            return _attribute.ToJson();
         }
 
         public void LoadModel()
         {
-            string model = _playerRow.Prefab;
-            GameEntry.Resource.LoadAsset(AssetUtility.GetPlayerAsset(model), _loadAssetCallbacks);
+            GameEntry.Resource.LoadAsset(AssetUtility.GetPlayerAsset(_playerRow.Prefab), _loadAssetCallbacks);
         }
 
         /// <summary>
@@ -409,9 +407,9 @@ namespace TelroDor
             _gameObject.transform.localRotation = Quaternion.identity;
             _gameObject.transform.localScale = Vector3.one;
 
-            _animaton = _gameObject.GetComponentInChildren<Animator>();
-            _animaton.Play("Walk", 0, 0);
-            _animaton.speed = 0f;
+            _animator = _gameObject.GetComponentInChildren<Animator>();
+            _animator.Play("Walk", 0, 0);
+            _animator.speed = 0f;
 
             Transform camAttach = _gameObject.transform.Find("CamAttach");
             // The camera is parented to the player so it follows without any per-frame code.
@@ -463,7 +461,7 @@ namespace TelroDor
             if (_isStop == false)
             {
                 _isStop = true;
-                _animaton.speed = 0f;
+                _animator.speed = 0f;
             }
         }
 
@@ -472,7 +470,7 @@ namespace TelroDor
             if (IsLoaded == false || _gameObject == null)
                 return;
             // Stores the last input direction in a static shared by all Player instances.
-            vector2 = dir;
+            moveDirection = dir;
             // The sprite is flipped by the sign of dir.x, so a zero x component always faces left.
             int scaleX = dir.x > 0 ? 1 : -1;
             _gameObject.transform.localScale = new Vector3(scaleX, 1, 1);
@@ -486,7 +484,7 @@ namespace TelroDor
             if (_isStop == true)
             {
                 _isStop = false;
-                _animaton.speed = 1f;
+                _animator.speed = 1f;
             }
         }
 
@@ -554,7 +552,7 @@ namespace TelroDor
 
         }
 
-        public void OnHit(float damage, int monster)
+        public void OnHit(float damage, int monsterId)
         {
             // Hits are ignored while invincible; each hit sets this flag, which only clears when
             // the hit flash ends, so with no renderer the player is never hit again.
@@ -570,7 +568,7 @@ namespace TelroDor
             if (CurHp <= 0)
             {
                 CurHp = 0;
-                _killPlayerID = monster;
+                _killPlayerID = monsterId;
                 Death();
             }
             else // 播放被攻击之闪光灯
@@ -622,7 +620,7 @@ namespace TelroDor
             _stageAttribute = null;
             // The timer and the event handler are released here, so Destroy must run once per
             // Player to stop recovery ticking.
-            TimerManager.Instance.CancelTimer(_recorvyTimerId);
+            TimerManager.Instance.CancelTimer(_recoveryTimerId);
             GameEntry.Event.Unsubscribe(RefreshAreaRadiusEventsArgs.EventId, RefreshArea);
         }
 
