@@ -30,7 +30,7 @@ namespace TelroDor
         {
             // Base value times the hero's curse times the stage value. For example, 100 × 1.2 ×
             // 1.5 gives 180. Before the hero is assigned, the curse factor is 1.
-            get { return Calculate1(nameof(MaxHp)); }
+            get { return CalculateCursed(nameof(MaxHp)); }
         }
 
         public float MoveSpeed
@@ -40,19 +40,19 @@ namespace TelroDor
 
         public float MaxMoveSpeed
         {
-            get { return Calculate1(nameof(MaxMoveSpeed)); }
+            get { return CalculateCursed(nameof(MaxMoveSpeed)); }
         }
 
         public float Damage
         {
             // Base value times the stage value. Curse does not apply here.
-            get { return Calculate2(nameof(Damage)); }
+            get { return CalculateScaled(nameof(Damage)); }
         }
 
         public float Armor
         {
             // The stage value is added to the base value, not multiplied.
-            get { return Calculate3(nameof(Armor)); }
+            get { return CalculateAdded(nameof(Armor)); }
         }
 
         // 冻结抵抗
@@ -60,26 +60,25 @@ namespace TelroDor
         {
             // Works out to 1 + luck - base resistance. For example, luck 0.1 and resistance 0.3
             // give 0.8. The stage attribute is not used.
-            get { return Calculate4(nameof(ResistFreeze)); }
+            get { return CalculateResistance(nameof(ResistFreeze)); }
         }
 
         // 击退抵抗
         public float ResistKnockBack
         {
-            get { return Calculate4(nameof(ResistKnockBack)); }
+            get { return CalculateResistance(nameof(ResistKnockBack)); }
         }
 
         // 减益效果抵抗
         public float ResistDebuff
         {
-            get { return Calculate4(nameof(ResistDebuff)); }
+            get { return CalculateResistance(nameof(ResistDebuff)); }
         }
 
         // 击杀抵抗
         public float ResistKill
         {
-            // This key must match the name written in InitAttribute.
-            get { return Calculate3("ResitKill"); }
+            get { return CalculateAdded(nameof(ResistKill)); }
         }
 
         public int IsFly
@@ -181,7 +180,7 @@ namespace TelroDor
             // Goes through the setter, so colour, velocity and animator speed are reset as well.
             FrozenTime = 0;
 
-            if (MonsterType == 3 || MonsterType == 4)
+            if (MonsterType == E_MONSTER_TYPE.E_MONSTER_TYPE_BOSS || MonsterType == 4)
             {
                 // Types 3 and 4 override the spawn-ruler mass. This has to come after the mass set
                 // above.
@@ -202,23 +201,23 @@ namespace TelroDor
 
         private void InitAttribute()
         {
-            var temp = GameEntry.DataTable.GetDataTable<TBMonsterBase>().GetDataRow(Tid);
-            _attribute.Level = temp.Level;
-            _attribute.MaxHp = temp.MaxHP;                                   // 生命上限 
-            _attribute.MaxMoveSpeed = temp.MaxSpd;                           // 速度上限
-            _attribute.MoveSpeed = temp.MoveSpd;                             // 速度
-            _attribute.Damage = temp.BaseDamage;                             // 攻击基础伤害
-            _attribute.Armor = temp.Armor;                                   // 护甲
-            _attribute.ResistFreeze = temp.ResistCold;                       // 冻结抵抗
-            _attribute.ResistKnockBack = temp.ResistKnockBack;               // 击退抵抗
-            _attribute.ResistDebuff = temp.ResistDebuff;                     // 减益效果抵抗
-            _attribute.ResitKill = temp.ResistKill;                          // 击杀抵抗
+            var row = GameEntry.DataTable.GetDataTable<TBMonsterBase>().GetDataRow(Tid);
+            _attribute.Level = row.Level;
+            _attribute.MaxHp = row.MaxHP;                                   // 生命上限 
+            _attribute.MaxMoveSpeed = row.MaxSpd;                           // 速度上限
+            _attribute.MoveSpeed = row.MoveSpd;                             // 速度
+            _attribute.Damage = row.BaseDamage;                             // 攻击基础伤害
+            _attribute.Armor = row.Armor;                                   // 护甲
+            _attribute.ResistFreeze = row.ResistCold;                       // 冻结抵抗
+            _attribute.ResistKnockBack = row.ResistKnockBack;               // 击退抵抗
+            _attribute.ResistDebuff = row.ResistDebuff;                     // 减益效果抵抗
+            _attribute.ResistKill = row.ResistKill;                          // 击杀抵抗
             // When HpScale is nonzero, starting HP is MaxHp times the elapsed game minutes,
             // rounded up. For example, 120 s gives 2 × MaxHp.
-            Hp = temp.HpScale == 0 ? MaxHp : MaxHp * Mathf.CeilToInt(_scene.GameTime / 60);             // 生命
+            Hp = row.HpScale == 0 ? MaxHp : MaxHp * Mathf.CeilToInt(_scene.GameTime / 60);             // 生命
             // Speed is cached once at spawn, so later changes to curse or stage values do not
             // affect it.
-            _moveSpeed = Calculate1(nameof(MoveSpeed));                                // 速度
+            _moveSpeed = CalculateCursed(nameof(MoveSpeed));                                // 速度
         }
 
         public void SetRigidbodySleep(bool isSleep)
@@ -295,41 +294,41 @@ namespace TelroDor
 
         }
 
-        private float Calculate1(string propertyName)
+        private float CalculateCursed(string propertyName)
         {
-            GetPropertyValue(_attribute, propertyName, out var a1);
-            GetPropertyValue(_stageAttribute, propertyName, out var a2);
-            float ctmp = 1f;
+            GetPropertyValue(_attribute, propertyName, out var value);
+            GetPropertyValue(_stageAttribute, propertyName, out var stageValue);
+            float curse = 1f;
             if (_player != null)
             {
-                ctmp = _player.GetAttributeFieldValue("Curse");
+                curse = _player.GetAttributeFieldValue("Curse");
             }
-            return a1 * ctmp * a2;
+            return value * curse * stageValue;
         }
 
-        private float Calculate2(string propertyName)
+        private float CalculateScaled(string propertyName)
         {
-            GetPropertyValue(_attribute, propertyName, out var a1);
-            GetPropertyValue(_stageAttribute, propertyName, out var a2);
-            return a1 * a2;
+            GetPropertyValue(_attribute, propertyName, out var value);
+            GetPropertyValue(_stageAttribute, propertyName, out var stageValue);
+            return value * stageValue;
         }
 
-        private float Calculate3(string propertyName)
+        private float CalculateAdded(string propertyName)
         {
-            GetPropertyValue(_attribute, propertyName, out var a1);
-            GetPropertyValue(_stageAttribute, propertyName, out var a2);
-            return a1 + a2;
+            GetPropertyValue(_attribute, propertyName, out var value);
+            GetPropertyValue(_stageAttribute, propertyName, out var stageValue);
+            return value + stageValue;
         }
 
-        private float Calculate4(string propertyName)
+        private float CalculateResistance(string propertyName)
         {
-            GetPropertyValue(_attribute, propertyName, out var a1);
+            GetPropertyValue(_attribute, propertyName, out var value);
             float luck = 1f;
             if (_player != null)
             {
                 luck = _player.GetAttributeFieldValue("Luck");
             }
-            return 1.0f + luck - a1;
+            return 1.0f + luck - value;
         }
 
         /// <summary>

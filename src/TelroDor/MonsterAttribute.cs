@@ -90,10 +90,10 @@ namespace TelroDor
         /// <summary>
         /// 秒杀抵抗
         /// </summary>
-        public float ResitKill
+        public float ResistKill
         {
-            get { return GetValue("ResitKill"); }
-            set { SetValue("ResitKill", value); }
+            get { return GetValue("ResistKill"); }
+            set { SetValue("ResistKill", value); }
         }
      
         /// <summary>

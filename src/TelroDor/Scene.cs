@@ -54,7 +54,7 @@ namespace TelroDor
         SwarmSpawnRuler _swarmSpawnRuler;
         ChomperSpawnRuler _chomperSpawnRuler;
 
-        Dictionary<int, SPool> _dropItemEntitys;
+        Dictionary<int, SPool> _dropItemPools;
 
         int _expCount;
 
@@ -145,7 +145,7 @@ namespace TelroDor
             float monsterResistKill = float.Parse(_stageBaseRow.ResistKill.Split('|')[HardIndex], CultureInfo.InvariantCulture);
             float playerSpeed = float.Parse(_stageBaseRow.PlayerSpeed.Split('|')[HardIndex], CultureInfo.InvariantCulture);
             float playerHp = float.Parse(_stageBaseRow.MaxHP.Split('|')[HardIndex], CultureInfo.InvariantCulture);
-            float LUCK = float.Parse(_stageBaseRow.Luck.Split('|')[HardIndex], CultureInfo.InvariantCulture);
+            float luck = float.Parse(_stageBaseRow.Luck.Split('|')[HardIndex], CultureInfo.InvariantCulture);
             _monsterAttribute = new MonsterAttribute();
             _monsterAttribute.MaxHp = mobMaxHp;
             _monsterAttribute.Damage = monsterDamage;
@@ -153,16 +153,16 @@ namespace TelroDor
             _monsterAttribute.MoveSpeed = monsterSpeed;
             _monsterAttribute.ResistKnockBack = monsterResistKB;
             _monsterAttribute.ResistFreeze = monsterResistCold;
-            _monsterAttribute.ResitKill = monsterResistKill;
+            _monsterAttribute.ResistKill = monsterResistKill;
 
             _playerAttribute = new PlayerAttribute();
             _playerAttribute.MoveSpeed = playerSpeed;
             _playerAttribute.MaxHp = playerHp;
-            _playerAttribute.Luck = LUCK;
+            _playerAttribute.Luck = luck;
 
             SceneName = "Test";
             _accumTime = 0;
-            _dropItemEntitys = new Dictionary<int, SPool>();
+            _dropItemPools = new Dictionary<int, SPool>();
             _loadAssetCallbacks = new GameFramework.Resource.LoadAssetCallbacks(OnLoadSuccess, OnLoadFailure);
             _loadAssetCallbacksDropItem = new GameFramework.Resource.LoadAssetCallbacks(OnLoadSuccessDropItem, OnLoadFailureDropItem);
             _expCount = 0;
@@ -334,10 +334,10 @@ namespace TelroDor
             _world = GameObject.FindGameObjectWithTag("World").transform;
             _pool = GameObject.FindGameObjectWithTag("Pool").transform;
             _camera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
-            var camera2 = GameObject.Find("Camera");
-            if (camera2 != null)
+            var launcherCamera = GameObject.Find("Camera");
+            if (launcherCamera != null)
             {
-                camera2.SetActive(false);
+                launcherCamera.SetActive(false);
             }
             Pool = GameObject.Find("Pool");
             // The player must exist before the spawners' Apply, since they cache the player
@@ -346,14 +346,14 @@ namespace TelroDor
             _monsterSpawnRuler.Apply();
             _swarmSpawnRuler.Apply();
             _chomperSpawnRuler.Apply();
-            TBItemBase[] array = GameEntry.DataTable.GetDataTable<TBItemBase>().GetAllDataRows();
-            for (int i = 0; i < array.Length; i++)
+            TBItemBase[] itemRows = GameEntry.DataTable.GetDataTable<TBItemBase>().GetAllDataRows();
+            for (int i = 0; i < itemRows.Length; i++)
             {
                 // Only items with a non-zero Itemseection get a drop pool; the row is passed as
                 // userData so the callback can key the pool by item id.
-                if (array[i].Itemseection != 0)
+                if (itemRows[i].Itemseection != 0)
                 {
-                    GameEntry.Resource.LoadAsset(AssetUtility.GetSceneObjectAsset(array[i].Icon), _loadAssetCallbacksDropItem, array[i]);
+                    GameEntry.Resource.LoadAsset(AssetUtility.GetSceneObjectAsset(itemRows[i].Icon), _loadAssetCallbacksDropItem, itemRows[i]);
                 }
             }
 
@@ -365,7 +365,7 @@ namespace TelroDor
             }
             else
             {
-                game.MainCamera = camera2;
+                game.MainCamera = launcherCamera;
                 game.MainCamera.SetActive(false);
             }       
         }
@@ -438,19 +438,19 @@ namespace TelroDor
             // WillDelete=true for the next move.
             for (int i = 0; i < _mapTileList.Count; i++)
             {
-                MapTile v = _mapTileList[i];
-                if (v.WillDelete)        //需要改变
+                MapTile tile = _mapTileList[i];
+                if (tile.WillDelete)        //需要改变
                 {
                     if (_newTileList.Count > 0)
                     {
-                        MapTile nv = _newTileList[0];
-                        ChangeTile(v, nv);
-                        _newTileList.Remove(nv);
+                        MapTile newTile = _newTileList[0];
+                        ChangeTile(tile, newTile);
+                        _newTileList.Remove(newTile);
                     }
                 }
                 else
                 {
-                    v.WillDelete = true;
+                    tile.WillDelete = true;
                 }
             }
             if (_newTileList.Count > 0)
@@ -531,7 +531,7 @@ namespace TelroDor
                 return;
             }
             // Dictionary.Add throws if the same item id loads twice.
-            _dropItemEntitys.Add(dropItem.Id, sp);
+            _dropItemPools.Add(dropItem.Id, sp);
         }
 
         private void OnLoadFailureDropItem(string assetName, GameFramework.Resource.LoadResourceStatus status, string errorMessage, object userData)
@@ -554,12 +554,12 @@ namespace TelroDor
             }
             _monsterPools.Clear();
 
-            foreach (var item in _dropItemEntitys)
+            foreach (var item in _dropItemPools)
             {
                 item.Value.Destroy();
             }
 
-            _dropItemEntitys.Clear();
+            _dropItemPools.Clear();
 
             TimerManager.Instance.CancelTimer(_ghostTimer);
             _allDropItem.Clear();
@@ -573,7 +573,7 @@ namespace TelroDor
 
         public Dictionary<int, SPool> GetDropItem()
         {
-            return _dropItemEntitys;
+            return _dropItemPools;
         }
 
         public List<DropItem> GetNoExpDropItem()
@@ -645,7 +645,7 @@ namespace TelroDor
                     }
                     // The pool is looked up by the pickup's Tid; a Tid with no loaded pool throws
                     // here.
-                    _dropItemEntitys[_ExpdropItem[0].Tid].Recycle(_ExpdropItem[0].gameObject);
+                    _dropItemPools[_ExpdropItem[0].Tid].Recycle(_ExpdropItem[0].gameObject);
                     _ExpdropItem[0].enabled = false;
                 }
                 _ExpdropItem.RemoveAt(0);
