@@ -22,8 +22,8 @@ namespace TelroDor
             string[] lootChance = tBStageInfo.LootChance.Split('|');
             Scene scene = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame().GetScene();
             Player player = scene.GetPlayer();
-            List<int> indexValue = new List<int>();
-            List<Dictionary<int, bool>> dicItem = new List<Dictionary<int, bool>>();
+            List<int> lootTableIds = new List<int>();
+            List<Dictionary<int, bool>> lootTableItems = new List<Dictionary<int, bool>>();
             //生成掉落信息（可能掉落列表，概率）
             for (int i = 0; i < lootChance.Length; i++)
             {
@@ -31,13 +31,13 @@ namespace TelroDor
                 // chance of 1 always drops.
                 if (UnityEngine.Random.Range(0f, 1f) <= float.Parse(lootChance[i], CultureInfo.InvariantCulture))
                 {
-                    indexValue.Add(int.Parse(lootTable[i]));
+                    lootTableIds.Add(int.Parse(lootTable[i]));
                 }
             }
             //获取掉落Item
-            for (int i = 0; i < indexValue.Count; i++)
+            for (int i = 0; i < lootTableIds.Count; i++)
             {
-                TBLootTable tBLootTable = tBLootTables.GetDataRow(indexValue[i]);
+                TBLootTable tBLootTable = tBLootTables.GetDataRow(lootTableIds[i]);
                 string[] itemsByLuck = tBLootTable.ItemsByLuck.Split('|');
                 string[] items = tBLootTable.Items.Split('|');
                 Dictionary<int, bool> lootTableData = new Dictionary<int, bool>();
@@ -61,13 +61,13 @@ namespace TelroDor
                     }
                 }
 
-                dicItem.Add(lootTableData);
+                lootTableItems.Add(lootTableData);
             }
             //获取唯一道具
             List<int> resultItem = new List<int>();
-            for (int i = 0; i < dicItem.Count; i++)
+            for (int i = 0; i < lootTableItems.Count; i++)
             {
-                int itemId= GetTools(dicItem[i]);
+                int itemId= PickItem(lootTableItems[i]);
                 // Tables that happen to pick the same item spawn it only once.
                 if (!resultItem.Contains(itemId))
                 {
@@ -78,16 +78,16 @@ namespace TelroDor
             for (int i = 0; i < resultItem.Count; i++)
             {
                 GameObject obj=scene.GetDropItem()[resultItem[i]].Spawn();
-                var temp = obj.GetOrAddComponent<DropItem>();
-                if (temp != null)
+                var dropItem = obj.GetOrAddComponent<DropItem>();
+                if (dropItem != null)
                 {
-                    temp.enabled = true;
-                    temp.Tid = resultItem[i];
-                    temp.StartPos = pos;
+                    dropItem.enabled = true;
+                    dropItem.Tid = resultItem[i];
+                    dropItem.StartPos = pos;
                     // Every dropped item carries the monster's Xp as its value, whatever the item
                     // is.
-                    temp.value = monsterBase.Xp;
-                    temp.InitData();
+                    dropItem.value = monsterBase.Xp;
+                    dropItem.InitData();
                 }
                 else
                 {
@@ -99,7 +99,7 @@ namespace TelroDor
         /// Builds a cumulative weight list from item Rarity and picks one id from it; luck-flagged
         /// items are scaled by the player's Luck attribute.
         /// </summary>
-        private static int GetTools(Dictionary<int, bool> rewards)
+        private static int PickItem(Dictionary<int, bool> rewards)
         {
             float lucky = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame().GetScene().GetPlayer().GetAttributeFieldValue("Luck");
             var db = GameEntry.DataTable.GetDataTable<TBItemBase>();
@@ -109,44 +109,44 @@ namespace TelroDor
                 var reward = db.GetDataRow (pair.Key);
                 if (pair.Value)
                 {
-                    DropData list = new DropData();
-                    list.ID = pair.Key;
+                    DropData dropData = new DropData();
+                    dropData.ID = pair.Key;
                     if (ranges.Count == 0)
                     {
-                        list.Rarity = Mathf.FloorToInt(int.Parse(reward.Rarity) * lucky );
+                        dropData.Rarity = Mathf.FloorToInt(int.Parse(reward.Rarity) * lucky );
                     }
                     else
                     {
                         // Worked example: Rarity values 10, 20 and 30 give running totals of 10,
                         // 30 and 60; a luck item's Rarity is scaled by Lucky first.
-                        list.Rarity = Mathf.FloorToInt(int.Parse(reward.Rarity) * lucky) + ranges[ranges.Count - 1].Rarity;
+                        dropData.Rarity = Mathf.FloorToInt(int.Parse(reward.Rarity) * lucky) + ranges[ranges.Count - 1].Rarity;
                     }
-                    ranges.Add(list);
+                    ranges.Add(dropData);
                 }
                 else
                 {
-                    DropData list = new DropData();
-                    list.ID = pair.Key;
+                    DropData dropData = new DropData();
+                    dropData.ID = pair.Key;
                     if (ranges.Count == 0)
                     {
-                        list.Rarity = int.Parse(reward.Rarity);
+                        dropData.Rarity = int.Parse(reward.Rarity);
                     }
                     else
                     {
-                        list.Rarity = int.Parse(reward.Rarity) + ranges[ranges.Count - 1].Rarity;
+                        dropData.Rarity = int.Parse(reward.Rarity) + ranges[ranges.Count - 1].Rarity;
                     }
-                    ranges.Add(list);
+                    ranges.Add(dropData);
                 }
             }
             // The starting id is replaced in every path once the list has entries; an empty list
             // throws on the next line.
-            int _result = 60001;
+            int result = 60001;
             // The range excludes the last total, so with totals 10, 30 and 60, ran falls between 0
             // and 59.
             int ran = UnityEngine.Random.Range(0, ranges[ranges.Count - 1].Rarity);
             for (int i = ranges.Count - 1; i >= 0; i--)
             {
-                if (i == 0) _result = ranges[i].ID;
+                if (i == 0) result = ranges[i].ID;
                 // Scanning down, the first total that ran reaches chooses the entry after it; when
                 // ran is below the first total, entry 0 is kept.
                 if (ran >= ranges[i].Rarity)
@@ -155,17 +155,17 @@ namespace TelroDor
                     if (index >= ranges.Count)
                     {
                         index = ranges.Count - 1;
-                        _result = ranges[index].ID;
+                        result = ranges[index].ID;
                         break;
                     }
                     else
                     {
-                        _result = ranges[index].ID;
+                        result = ranges[index].ID;
                         break;
                     }
                 }
             }
-            return _result;
+            return result;
         }
         /// <summary>
         /// 掉落数据
