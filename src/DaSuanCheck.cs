@@ -110,7 +110,6 @@ public class DaSuanCheck : Check
             if (linkMonster != null)
             {
                 Monster monster = linkMonster.GetMonster();
-                Vector3 dir = (gameObject.transform.position - player.GetRoot().position).normalized;
 
                 //击打
                 bool isCrit;

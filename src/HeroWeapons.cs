@@ -21,7 +21,7 @@ public class HeroWeapons : MonoBehaviour
     /// Holds each weapon's elapsed cooldown. Its indexes stay parallel to weapons, so the two lists
     /// are always added to and cleared together.
     /// </summary>
-    private List<float> wpcd = new List<float>();
+    private List<float> weaponCooldowns = new List<float>();
 
     private List<AttackRound> attackObjs = new List<AttackRound>();
     private AttackRound fixedAttackRound;
@@ -41,7 +41,7 @@ public class HeroWeapons : MonoBehaviour
         propPool = SimplePool.Instance.CreatePool(_prop.gameObject, 5, 5, Scene.Pool.transform, true);
         m_transform = transform;
         weapons.Clear();
-        wpcd.Clear();
+        weaponCooldowns.Clear();
         player = p;
         attackObjs.Clear();
         propDic.Clear();
@@ -57,7 +57,7 @@ public class HeroWeapons : MonoBehaviour
             weapons.Add(new Weapon(id, lv));
             // Starting at 100 makes a new weapon fire on the first frame for any cooldown under
             // 100 seconds.
-            wpcd.Add(100);
+            weaponCooldowns.Add(100);
         }
     }
 
@@ -102,7 +102,7 @@ public class HeroWeapons : MonoBehaviour
             {
                 for (int i = 0; i < weapons.Count; i++)
                 {
-                    wpcd[i] += Time.deltaTime;
+                    weaponCooldowns[i] += Time.deltaTime;
                     Weapon w = weapons[i];
                     // A weapon with a Duration of 0 or less uses one shared persistent round
                     // instead of spawning rounds on a cooldown.
@@ -110,13 +110,13 @@ public class HeroWeapons : MonoBehaviour
                     {
                         // The player's Cooldown attribute multiplies the weapon cooldown. Example:
                         // 2 s × 0.8 = fires every 1.6 s.
-                        if (wpcd[i] > w.Cooldown * player.GetAttributeFieldValue("Cooldown"))
+                        if (weaponCooldowns[i] > w.Cooldown * player.GetAttributeFieldValue("Cooldown"))
                         {
                             AttackRound atr = sPool.Spawn().GetComponent<AttackRound>();
                             atr.transform.SetParent(Scene.Pool.transform);
                             atr.transform.position = m_transform.position;
                             atr.init(w);
-                            wpcd[i] = 0;
+                            weaponCooldowns[i] = 0;
                             if (!attackObjs.Contains(atr))
                             {
                                 attackObjs.Add(atr);
@@ -179,7 +179,7 @@ public class HeroWeapons : MonoBehaviour
     public void ReSet()
     {
         weapons.Clear();
-        wpcd.Clear();
+        weaponCooldowns.Clear();
     }
 
     private Dictionary<int, PropObj> propDic = new Dictionary<int, PropObj>();

@@ -33,8 +33,7 @@ public class LianDaoCheck : Check
         count = attackObj.weapon.Penetration;
         collider2D.enabled = true;
 
-        // Speed scales with the player's BulletSpeed attribute, unlike the other checks, which use
-        // Speed.
+        // Speed scales with the player's BulletSpeed attribute.
         speed = baseSpeed * attackObj.weapon.Speed * player .GetAttributeFieldValue("BulletSpeed");
         m_transform.localScale = Vector3.one * attackObj.weapon.Area * player .GetAttributeFieldValue("Area");
     }

@@ -59,10 +59,6 @@ public class ShengJingCheck : Check
 
         // userdata must be a boxed float starting angle, in degrees from the +x axis.
         initAngle = (float) userdata;
-
-
-        float x1 = playerTrans.position.x + radius * Mathf.Cos(initAngle * Mathf.Deg2Rad);
-        float y1 = playerTrans.position.y + radius * Mathf.Sin(initAngle * Mathf.Deg2Rad);
     }
 
     public override void OnUpdate(float elapseSeconds, float realElapseSeconds)

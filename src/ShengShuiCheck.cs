@@ -172,10 +172,9 @@ public class ShengShuiCheck : Check
         if (gameObject != null)
         {
             var enemy = gameObject.GetComponent<LinkMonster>().GetMonster();
-            Vector3 hitDir = (gameObject.transform.position - player.GetRoot().position).normalized;
-            int hitValue = HitPoint(enemy, out bool addEffect);
+            int hitValue = HitPoint(enemy, out bool isCrit);
 
-            enemy.OnHit(hitValue, addEffect);
+            enemy.OnHit(hitValue, isCrit);
         }
     }
 

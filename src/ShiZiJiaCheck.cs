@@ -88,8 +88,8 @@ public class ShiZiJiaCheck : Check
     protected override void HitEnemy(GameObject gameObject)
     {
         var enemy = gameObject.GetComponent<LinkMonster>().GetMonster();
-        int hitPoint = HitPoint(enemy, out bool addEffect);
-        enemy.OnHit(hitPoint, addEffect);
+        int hitPoint = HitPoint(enemy, out bool isCrit);
+        enemy.OnHit(hitPoint, isCrit);
 
         Vector3 dir = (enemy.GetRoot().position - playerTrans.position).normalized;
         // Knockback pushes away from the player, not along the flight direction.

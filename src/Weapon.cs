@@ -125,10 +125,10 @@ public class Weapon : IEquipment
     /// Per-level columns are '|'-separated lists indexed by Level - 1, so Lv must be 1 or higher
     /// and no greater than the list length, or the indexing throws.
     /// </summary>
-    public Weapon(int id, int Lv)
+    public Weapon(int id, int lv)
     {
         ID = id;
-        Level = Lv;
+        Level = lv;
 
         var recordData = GameEntry.DataTable.GetDataTable<TBWeaponBase>().GetDataRow(ID);
 
@@ -197,33 +197,33 @@ public class Weapon : IEquipment
 
         var dataTableModule = GameEntry.DataTable.GetDataTable<TBWeaponBase>();
 
-        var weapon1RecordData = dataTableModule.GetDataRow(ID);
+        var recordData = dataTableModule.GetDataRow(ID);
 
         // ID must change before the second lookup so the stats come from the evolved row.
-        ID = weapon1RecordData.EvolveTo;
+        ID = recordData.EvolveTo;
 
-        var weapon2RecordData = dataTableModule.GetDataRow(ID);
+        var evolvedRecordData = dataTableModule.GetDataRow(ID);
 
-        MaxLevel = int.Parse(weapon2RecordData.MaxLevel);
-        Rarity = int.Parse(weapon2RecordData.Rarity);
+        MaxLevel = int.Parse(evolvedRecordData.MaxLevel);
+        Rarity = int.Parse(evolvedRecordData.Rarity);
 
-        BaseDamage = float.Parse(weapon2RecordData.BaseDamage.Split('|')[Level - 1], CultureInfo.InvariantCulture);
-        Area = float.Parse(weapon2RecordData.Area.Split('|')[Level - 1], CultureInfo.InvariantCulture);
-        Speed = float.Parse(weapon2RecordData.Speed.Split('|')[Level - 1], CultureInfo.InvariantCulture);
-        Amount = int.Parse(weapon2RecordData.Amount.Split('|')[Level - 1]);
-        Duration = float.Parse(weapon2RecordData.Duration.Split('|')[Level - 1], CultureInfo.InvariantCulture);
-        Penetration = int.Parse(weapon2RecordData.Penetration.Split('|')[Level - 1]);
-        Cooldown = float.Parse(weapon2RecordData.Cooldown.Split('|')[Level - 1], CultureInfo.InvariantCulture);
-        Interval = float.Parse(weapon2RecordData.Interval.Split('|')[Level - 1], CultureInfo.InvariantCulture);
-        Delay = float.Parse(weapon2RecordData.Delay.Split('|')[Level - 1], CultureInfo.InvariantCulture);
-        Knockback = float.Parse(weapon2RecordData.Knockback.Split('|')[Level - 1], CultureInfo.InvariantCulture);
-        Critical = float.Parse(weapon2RecordData.Chance.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        BaseDamage = float.Parse(evolvedRecordData.BaseDamage.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Area = float.Parse(evolvedRecordData.Area.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Speed = float.Parse(evolvedRecordData.Speed.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Amount = int.Parse(evolvedRecordData.Amount.Split('|')[Level - 1]);
+        Duration = float.Parse(evolvedRecordData.Duration.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Penetration = int.Parse(evolvedRecordData.Penetration.Split('|')[Level - 1]);
+        Cooldown = float.Parse(evolvedRecordData.Cooldown.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Interval = float.Parse(evolvedRecordData.Interval.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Delay = float.Parse(evolvedRecordData.Delay.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Knockback = float.Parse(evolvedRecordData.Knockback.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        Critical = float.Parse(evolvedRecordData.Chance.Split('|')[Level - 1], CultureInfo.InvariantCulture);
 
-        PoolLimit = int.Parse(weapon2RecordData.PoolLimit);
+        PoolLimit = int.Parse(evolvedRecordData.PoolLimit);
 
-        BlockByWalls = int.Parse(weapon2RecordData.BlockByWalls.Split('|')[Level - 1]);
-        IgnorePlayerAttribute = weapon2RecordData.IgnorePlayerAttribute;
-        CritRatio = float.Parse(weapon2RecordData.CritRatio.Split('|')[Level - 1], CultureInfo.InvariantCulture);
+        BlockByWalls = int.Parse(evolvedRecordData.BlockByWalls.Split('|')[Level - 1]);
+        IgnorePlayerAttribute = evolvedRecordData.IgnorePlayerAttribute;
+        CritRatio = float.Parse(evolvedRecordData.CritRatio.Split('|')[Level - 1], CultureInfo.InvariantCulture);
 
         // Listeners receive the new ID only after every stat has been updated.
         if (evolutionAction != null)

@@ -12,8 +12,8 @@ public class WhipCheck : Check
         }
         var enemy = linkMonster.GetMonster();
         Vector3 hitDir = (gameObject.transform.position - player.GetRoot().position).normalized;
-        int hitPoint = HitPoint(enemy, out bool addEffect);
-        enemy.OnHit(hitPoint, addEffect);
+        int hitPoint = HitPoint(enemy, out bool isCrit);
+        enemy.OnHit(hitPoint, isCrit);
         enemy.KnockBack(attackObj.weapon.Knockback * hitDir);
 
         // This weapon id flags the attack round to show its hit effect.

@@ -87,8 +87,8 @@ public class ZhuiZongQiCheck : Check
     protected override void HitEnemy(GameObject gameObject)
     {
         var enemy = gameObject.GetComponent<LinkMonster>().GetMonster();
-        int hitPoint = HitPoint(enemy, out bool addEffect);
-        enemy.OnHit(hitPoint, addEffect);
+        int hitPoint = HitPoint(enemy, out bool isCrit);
+        enemy.OnHit(hitPoint, isCrit);
 
         // Knockback points toward the player, the opposite of the other weapons.
         Vector3 hitDir = -(enemy.GetRoot().position - playerTrans.position).normalized;

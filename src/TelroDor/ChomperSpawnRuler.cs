@@ -21,14 +21,12 @@ namespace TelroDor
         public override void Apply()
         {
             base.Apply();
-            IDataTable<TBMonsterBase> dt = GameEntry.DataTable.GetDataTable<TBMonsterBase>();
             // Each row gets its own monster list; a duplicate row Id would make Dictionary.Add
             // throw.
             foreach (TBStageInfo row in _stageInfoList)
             {
                 List<Monster> monsterList = new List<Monster>();
                 _monsterDict.Add(row.Id, monsterList);
-                TBMonsterBase mob = dt.GetDataRow(row.MobID);
                 float start = row.Start + _scene.GameTime;
                 // Unlike MonsterSpawnRuler, Interval is passed as is, with no millisecond
                 // conversion.
@@ -77,7 +75,7 @@ namespace TelroDor
             _center = center;
             // Example: Num 8 gives rings spaced every 45 degrees at radius RangeMin; a Num of 0
             // skips the loop.
-            float splitAngel = 360f / info.Num;
+            float splitAngle = 360f / info.Num;
             float radius = info.RangeMin;
             for (int i = 0; i < info.Num; i++)
             {
@@ -87,7 +85,7 @@ namespace TelroDor
                     continue;
                 }
                 monster.transform.SetParent(_world);
-                float angle = i * splitAngel * Mathf.Deg2Rad;
+                float angle = i * splitAngle * Mathf.Deg2Rad;
                 // Cosine is negated, so index 0 starts on the player's left.
                 Vector3 pos = center + new Vector3(-Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius, 0);
                 monster.transform.localPosition = pos;

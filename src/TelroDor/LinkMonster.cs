@@ -57,11 +57,11 @@ namespace TelroDor
             checkTime += Time.fixedDeltaTime;
             if (_monster != null && !_monster.IsDead && checkTime > 3 && _monster.MonsterType != E_MONSTER_TYPE.E_MONSTER_TYPE_BOSS)
             {
-                Vector3 loss = playerTrans.position - _transform.position;
-                if (loss.magnitude > 8)
+                Vector3 offset = playerTrans.position - _transform.position;
+                if (offset.magnitude > 8)
                 {
                     // A monster 10 units away lands 7 units from the player on the same side.
-                    _transform.position = playerTrans.position - loss * 0.7f;
+                    _transform.position = playerTrans.position - offset * 0.7f;
                     // Turning on auto sync makes physics see the moved transform right away.
                     Physics2D.autoSyncTransforms = true;
                 }

@@ -83,8 +83,7 @@ namespace TelroDor
                 return;
             }
 
-            var p = _player.GetRoot().position;
-            var n = _player.GetRoot().forward;
+            var playerPos = _player.GetRoot().position;
             for (int i = 0; i < info.Num; i++)
             {
                 GameObject m = _scene.GetGameObjectFromPool(info.MobID);
@@ -98,7 +97,7 @@ namespace TelroDor
                 // The radius is truncated to whole numbers; RangeMin 3.7 and RangeMax 6.2 give a
                 // range of 3 to 6.
                 var radius = GameFramework.Utility.Random.GetRandom((int)info.RangeMin, (int)info.RangeMax);
-                var pos = p + new Vector3(-Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius, 0);
+                var pos = playerPos + new Vector3(-Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius, 0);
                 m.transform.localPosition = pos;
                 m.transform.localRotation = Quaternion.identity;
                 m.transform.localScale = Vector3.one * info.Size;
