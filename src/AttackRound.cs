@@ -249,7 +249,7 @@ public class AttackRound : MonoBehaviour
         }
     }
     Vector3[] pos;
-    int faceFor;
+    int facing;
     /// <summary>
     /// Stacks Amount spawn points upward from the player, 0.2 apart: with Amount 3 they sit at
     /// +0.2, +0.4 and +0.6 on y.
@@ -270,7 +270,7 @@ public class AttackRound : MonoBehaviour
         }
         // Start facing from the sign of the player's x scale; each strike then flips it so
         // successive lashes alternate sides.
-        faceFor = Mathf.Sign(playerTrans.localScale.x) >= 0 ? 1 : -1;
+        facing = Mathf.Sign(playerTrans.localScale.x) >= 0 ? 1 : -1;
     }
 
     /// <summary>
@@ -312,11 +312,11 @@ public class AttackRound : MonoBehaviour
         var go = p.Spawn();
         go.transform.position = pos[atkTimes];
         go.transform.localScale = Vector3.one;
-        // Flipping both x and y by faceFor mirrors the strike; the Area multiplier below is
+        // Flipping both x and y by facing mirrors the strike; the Area multiplier below is
         // applied after this reset.
-        go.transform.SetLocalScaleX(faceFor);
-        go.transform.SetLocalScaleY(faceFor);
-        faceFor *= -1;
+        go.transform.SetLocalScaleX(facing);
+        go.transform.SetLocalScaleY(facing);
+        facing *= -1;
         go.transform.localScale *= weapon.Area * player.GetAttributeFieldValue("Area");
         atkTimes += 1;
         var ck = go.GetComponent<Check>();
@@ -411,48 +411,48 @@ public class AttackRound : MonoBehaviour
         var p = TelroDor.SimplePool.Instance.CreatePool(attack.prefab, 5, weapon.PoolLimit, TelroDor.Scene.Pool.transform, true);
         var go = p.Spawn();
         // A zero move vector falls back to facing right so the angle below is defined.
-        Vector2 vt = TelroDor.Player.moveDirection;
-        if (vt == Vector2.zero)
+        Vector2 moveDir = TelroDor.Player.moveDirection;
+        if (moveDir == Vector2.zero)
         {
-            vt = Vector2.right;
+            moveDir = Vector2.right;
         }
         // Snaps the movement angle to the nearest of eight 45-degree directions; for example, a
         // direction at 30 degrees becomes 45, and one at -100 becomes 270.
-        float y = Vector3.Angle(Vector3.right, vt);
-        y = vt.y >= 0 ? y : -y;
-        if (y >= -22.5 && y < 22.5)
+        float angle = Vector3.Angle(Vector3.right, moveDir);
+        angle = moveDir.y >= 0 ? angle : -angle;
+        if (angle >= -22.5 && angle < 22.5)
         {
-            y = 0;
+            angle = 0;
         }
-        else if (y >= 22.5 && y < 67.5)
+        else if (angle >= 22.5 && angle < 67.5)
         {
-            y = 45;
+            angle = 45;
         }
-        else if (y >= 67.5 && y < 112.5)
+        else if (angle >= 67.5 && angle < 112.5)
         {
-            y = 90;
+            angle = 90;
         }
-        else if (y >= 112.5 && y < 157.5)
+        else if (angle >= 112.5 && angle < 157.5)
         {
-            y = 135;
+            angle = 135;
         }
-        else if (y >= 157.5 || y < -157.5)
+        else if (angle >= 157.5 || angle < -157.5)
         {
-            y = 180;
+            angle = 180;
         }
-        else if (y >= -157.5 && y < -112.5)
+        else if (angle >= -157.5 && angle < -112.5)
         {
-            y = 225;
+            angle = 225;
         }
-        else if (y >= -112.5 && y < -67.5)
+        else if (angle >= -112.5 && angle < -67.5)
         {
-            y = 270;
+            angle = 270;
         }
-        else if (y >= -67.5 && y < -22.5)
+        else if (angle >= -67.5 && angle < -22.5)
         {
-            y = 315;
+            angle = 315;
         }
-        go.transform.eulerAngles = new Vector3(0, 0, y);
+        go.transform.eulerAngles = new Vector3(0, 0, angle);
         // Random offset of up to 0.3 along the strike's local up axis, perpendicular to its flight
         // direction.
         go.transform.position = playerTrans.position + go.transform.up * UnityEngine.Random.Range(-0.3f, 0.3f);
@@ -495,11 +495,11 @@ public class AttackRound : MonoBehaviour
         var go = p.Spawn();
         var ck = go.GetComponent<Check>();
         go.SetActive(true);
-        faceFor = Mathf.Sign(playerTrans.localScale.x) >= 0 ? 1 : -1;
+        facing = Mathf.Sign(playerTrans.localScale.x) >= 0 ? 1 : -1;
         // Drop points march sideways by one unit per strike in the facing direction, with up to
         // 0.5 random jitter, starting 6 above the origin; the Check receives this as its start
         // point.
-        Vector3 origin = new Vector3(atkTimes * faceFor + UnityEngine.Random.Range(0.0f, 0.5f), 6, 0);
+        Vector3 origin = new Vector3(atkTimes * facing + UnityEngine.Random.Range(0.0f, 0.5f), 6, 0);
         ck.Init(this, origin);
         checks.Add(ck);
         atkTimes++;

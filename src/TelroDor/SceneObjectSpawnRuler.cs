@@ -97,12 +97,12 @@ namespace TelroDor
                 go.transform.SetParent(_world);
 
                 //方向自由
-                float angle = GameFramework.Utility.Random.GetRandom(0, 360) * PI_180;
+                float angle = GameFramework.Utility.Random.GetRandom(0, 360) * Mathf.Deg2Rad;
                 // RangeMin and RangeMax are truncated to whole units before the random pick.
                 float dist = GameFramework.Utility.Random.GetRandom((int)info.RangeMin, (int)info.RangeMax);
-                Vector3 deltaPos = playerPos + new Vector3(-Mathf.Cos(angle) * dist, Mathf.Sin(angle) * dist, 0);
+                Vector3 pos = playerPos + new Vector3(-Mathf.Cos(angle) * dist, Mathf.Sin(angle) * dist, 0);
 
-                go.transform.localPosition = deltaPos;
+                go.transform.localPosition = pos;
                 go.transform.localRotation = Quaternion.identity;
                 go.transform.localScale = Vector3.one * info.Size;
 

@@ -27,8 +27,6 @@ namespace TelroDor
         protected Dictionary<int, int> _timers;           //映射monsterinfoId to timerId
         protected Dictionary<int, List<Monster>> _monsterDict;
 
-        protected const float PI_180 = 0.017453292f;
-
         public SpawnRuler(Scene scene)
         {
             _scene = scene;
