@@ -31,8 +31,7 @@ namespace TelroDor
         /// </summary>
         public static AddPlayerEvent Create()
         {
-            AddPlayerEvent addPlayerEvent = ReferencePool.Acquire<AddPlayerEvent>();
-            return addPlayerEvent;
+            return ReferencePool.Acquire<AddPlayerEvent>();
         }
 
         public override void Clear()

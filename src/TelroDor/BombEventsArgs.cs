@@ -23,8 +23,7 @@ namespace TelroDor
         /// </summary>
         public static BombEventsArgs Create() 
         {
-            BombEventsArgs bombEventsArgs = ReferencePool.Acquire<BombEventsArgs>();
-            return bombEventsArgs;
+            return ReferencePool.Acquire<BombEventsArgs>();
         }
         public override void Clear()
         {

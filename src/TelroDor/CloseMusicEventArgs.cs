@@ -23,8 +23,7 @@ namespace TelroDor
         /// </summary>
         public static CloseMusicEventArgs Create()
         {
-            CloseMusicEventArgs showEntityInfoSuccessEventArgs = ReferencePool.Acquire<CloseMusicEventArgs>();
-            return showEntityInfoSuccessEventArgs;
+            return ReferencePool.Acquire<CloseMusicEventArgs>();
         }
 
         public override void Clear()

@@ -31,8 +31,7 @@ namespace TelroDor
 
         public static EnterBattleEventArgs Create()
         {
-            EnterBattleEventArgs showMessageEntitySuccessEventArgs = ReferencePool.Acquire<EnterBattleEventArgs>();
-            return showMessageEntitySuccessEventArgs;
+            return ReferencePool.Acquire<EnterBattleEventArgs>();
         }
 
         /// <summary>

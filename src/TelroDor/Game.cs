@@ -22,8 +22,7 @@ namespace TelroDor
         {
             // Instances come from the reference pool; Clear has nothing to reset because the event
             // carries no data.
-            RefreshOpenGameEventArgs mousebttonpressedeventargs = GameFramework.ReferencePool.Acquire<RefreshOpenGameEventArgs>();
-            return mousebttonpressedeventargs;
+            return GameFramework.ReferencePool.Acquire<RefreshOpenGameEventArgs>();
         }
         public override void Clear()
         {

@@ -21,8 +21,7 @@ namespace TelroDor
 
         public static LoadingMessageEventArgs Create()
         {
-            LoadingMessageEventArgs showEntityInfoSuccessEventArgs = ReferencePool.Acquire<LoadingMessageEventArgs>();
-            return showEntityInfoSuccessEventArgs;
+            return ReferencePool.Acquire<LoadingMessageEventArgs>();
         }
 
         /// <summary>

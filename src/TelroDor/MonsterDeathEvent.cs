@@ -28,8 +28,7 @@ namespace TelroDor
         /// </summary>
         public static MonsterDeathEvent Create()
         {
-            MonsterDeathEvent monsterDeathEvent = ReferencePool.Acquire<MonsterDeathEvent>();
-            return monsterDeathEvent;
+            return ReferencePool.Acquire<MonsterDeathEvent>();
         }
 
         public override void Clear()

@@ -23,14 +23,9 @@ namespace TelroDor
                 return EventId;
             }
         }
-        /// <summary>
-        /// The local name refers to monsters, but the instance this returns is a
-        /// PlayerDeathEventArgs.
-        /// </summary>
         public static PlayerDeathEventArgs Create()
         {
-            PlayerDeathEventArgs monsterDeathEvent = ReferencePool.Acquire<PlayerDeathEventArgs>();
-            return monsterDeathEvent;
+            return ReferencePool.Acquire<PlayerDeathEventArgs>();
         }
 
         public override void Clear()
