@@ -27,10 +27,10 @@ namespace TelroDor
         public int GoldCount { get; private set; }
         public static AddPlayerGoldEventArgs Create(bool isAdd, int goldCount)
         {
-            AddPlayerGoldEventArgs showEntityInfoSuccessEventArgs = ReferencePool.Acquire<AddPlayerGoldEventArgs>();
-            showEntityInfoSuccessEventArgs.IsAdd = isAdd;
-            showEntityInfoSuccessEventArgs.GoldCount= goldCount;
-            return showEntityInfoSuccessEventArgs;
+            AddPlayerGoldEventArgs addPlayerGoldEventArgs = ReferencePool.Acquire<AddPlayerGoldEventArgs>();
+            addPlayerGoldEventArgs.IsAdd = isAdd;
+            addPlayerGoldEventArgs.GoldCount= goldCount;
+            return addPlayerGoldEventArgs;
         }
 
         /// <summary>

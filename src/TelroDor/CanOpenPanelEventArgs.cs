@@ -26,9 +26,9 @@ namespace TelroDor
         }
         public static CanOpenPanelEventArgs Create(bool canMove)
         {
-            CanOpenPanelEventArgs showMessageEntitySuccessEventArgs = ReferencePool.Acquire<CanOpenPanelEventArgs>();
-            showMessageEntitySuccessEventArgs.CanMove = canMove;
-            return showMessageEntitySuccessEventArgs;
+            CanOpenPanelEventArgs canOpenPanelEventArgs = ReferencePool.Acquire<CanOpenPanelEventArgs>();
+            canOpenPanelEventArgs.CanMove = canMove;
+            return canOpenPanelEventArgs;
         }
 
         /// <summary>

@@ -37,10 +37,10 @@ namespace TelroDor
         /// </summary>
         public static GetWeaponAndEquipEventArgs Create(List<ToolSendMessage> tools, bool isOpen = false)
         {
-            GetWeaponAndEquipEventArgs showEntityInfoSuccessEventArgs = ReferencePool.Acquire<GetWeaponAndEquipEventArgs>();
-            showEntityInfoSuccessEventArgs.Tools = tools;
-            showEntityInfoSuccessEventArgs.IsOpen = isOpen;
-            return showEntityInfoSuccessEventArgs;
+            GetWeaponAndEquipEventArgs getWeaponAndEquipEventArgs = ReferencePool.Acquire<GetWeaponAndEquipEventArgs>();
+            getWeaponAndEquipEventArgs.Tools = tools;
+            getWeaponAndEquipEventArgs.IsOpen = isOpen;
+            return getWeaponAndEquipEventArgs;
         }
 
         /// <summary>

@@ -35,10 +35,10 @@ namespace TelroDor
         /// </summary>
         public static MeetDropItemEventArgs Create(bool isMeet, DropItem dropItem)
         {
-            MeetDropItemEventArgs showEntityInfoSuccessEventArgs = ReferencePool.Acquire<MeetDropItemEventArgs>();
-            showEntityInfoSuccessEventArgs.IsMeet = isMeet;
-            showEntityInfoSuccessEventArgs.Item = dropItem;
-            return showEntityInfoSuccessEventArgs;
+            MeetDropItemEventArgs meetDropItemEventArgs = ReferencePool.Acquire<MeetDropItemEventArgs>();
+            meetDropItemEventArgs.IsMeet = isMeet;
+            meetDropItemEventArgs.Item = dropItem;
+            return meetDropItemEventArgs;
         }
 
         public override void Clear()

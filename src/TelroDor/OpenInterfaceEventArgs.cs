@@ -25,9 +25,9 @@ namespace TelroDor
         }
         public static OpenInterfaceEventArgs Create(bool isShow)
         {
-            OpenInterfaceEventArgs showEntityInfoSuccessEventArgs = ReferencePool.Acquire<OpenInterfaceEventArgs>();
-            showEntityInfoSuccessEventArgs.IsShow = isShow;
-            return showEntityInfoSuccessEventArgs;
+            OpenInterfaceEventArgs openInterfaceEventArgs = ReferencePool.Acquire<OpenInterfaceEventArgs>();
+            openInterfaceEventArgs.IsShow = isShow;
+            return openInterfaceEventArgs;
         }
 
         /// <summary>

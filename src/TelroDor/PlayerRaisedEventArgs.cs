@@ -41,10 +41,10 @@ namespace TelroDor
         /// </summary>
         public static PlayerRaisedEventArgs Create(bool isRaies, bool isWin = false)
         {
-            PlayerRaisedEventArgs showEntityInfoSuccessEventArgs = ReferencePool.Acquire<PlayerRaisedEventArgs>();
-            showEntityInfoSuccessEventArgs.IsRaies = isRaies;
-            showEntityInfoSuccessEventArgs.IsWin = isWin;
-            return showEntityInfoSuccessEventArgs;
+            PlayerRaisedEventArgs playerRaisedEventArgs = ReferencePool.Acquire<PlayerRaisedEventArgs>();
+            playerRaisedEventArgs.IsRaies = isRaies;
+            playerRaisedEventArgs.IsWin = isWin;
+            return playerRaisedEventArgs;
         }
 
         /// <summary>
