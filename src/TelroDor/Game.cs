@@ -143,28 +143,28 @@ namespace TelroDor
         /// Looping sounds are treated as music and one-shots as effects, each gated by its own
         /// setting; returns -1 when the matching setting is off.
         /// </summary>
-        public static int PlaySound(string Hierarchy, int id,bool isLoop = false)
+        public static int PlaySound(string soundGroupName, int id,bool isLoop = false)
         {
             if (isLoop)
             {
                 if (Global.Instance.GetMusic)
                 {
-                    PlaySoundParams probe = PlaySoundParams.Create();
-                    probe.Loop = isLoop;
-                    probe.FadeInSeconds = 0;
+                    PlaySoundParams playSoundParams = PlaySoundParams.Create();
+                    playSoundParams.Loop = isLoop;
+                    playSoundParams.FadeInSeconds = 0;
                     var Audioname = AssetUtility.GetSoundAsset(GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(id).AudioName);
-                    return GameEntry.Sound.PlaySound(Audioname, Hierarchy, probe);
+                    return GameEntry.Sound.PlaySound(Audioname, soundGroupName, playSoundParams);
                 }
             }
             else
             {
                 if (Global.Instance.GetSoundEffect)
                 {
-                    PlaySoundParams probe = PlaySoundParams.Create();
-                    probe.Loop = isLoop;
-                    probe.FadeInSeconds = 0;
+                    PlaySoundParams playSoundParams = PlaySoundParams.Create();
+                    playSoundParams.Loop = isLoop;
+                    playSoundParams.FadeInSeconds = 0;
                     var Audioname = AssetUtility.GetSoundAsset(GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(id).AudioName);
-                    return GameEntry.Sound.PlaySound(Audioname, Hierarchy, probe);
+                    return GameEntry.Sound.PlaySound(Audioname, soundGroupName, playSoundParams);
                 }
             }
             return -1;
