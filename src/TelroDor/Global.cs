@@ -257,20 +257,20 @@ namespace TelroDor
         /// <summary>
         /// 添加武器
         /// </summary>
-        /// <param name="equipID"></param>
-        public void AddWeaponID(int equipID)
+        /// <param name="weaponID"></param>
+        public void AddWeaponID(int weaponID)
         {
-            if (_WeaponIDs.Contains(equipID))
+            if (_WeaponIDs.Contains(weaponID))
             {
                 return;
             }
-            _WeaponIDs.Add(equipID);
+            _WeaponIDs.Add(weaponID);
 
             SerializeWeaponList();
         }
-        public bool HasWeaponId(int equipID)
+        public bool HasWeaponId(int weaponID)
         {
-            return _WeaponIDs.Contains(equipID);
+            return _WeaponIDs.Contains(weaponID);
         }
         private void SerializeWeaponList()
         {

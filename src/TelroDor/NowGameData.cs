@@ -111,8 +111,8 @@ namespace TelroDor
             // exist.
             if (_player == null)
             {
-                Game _game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
-                _player = _game.GetScene().GetPlayer();
+                Game game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
+                _player = game.GetScene().GetPlayer();
             }
             List<Weapon> weapons = _player.GetAllWeapons();
             for (int i = 0; i < weapons.Count; i++)
@@ -138,8 +138,8 @@ namespace TelroDor
                 _playerWeapon[WeaponId] += addCount;
                 if (_player == null)
                 {
-                    Game _game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
-                    _player = _game.GetScene().GetPlayer();
+                    Game game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
+                    _player = game.GetScene().GetPlayer();
                 }
                 List<Weapon> weapons = _player.GetAllWeapons();
                 for (int i = 0; i < weapons.Count; i++)
@@ -162,8 +162,8 @@ namespace TelroDor
                     _playerWeapon.Add(WeaponId, addCount);
                     if (_player == null)
                     {
-                        Game _game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
-                        _player = _game.GetScene().GetPlayer();
+                        Game game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
+                        _player = game.GetScene().GetPlayer();
                     }
                     _player.AddWeapon(WeaponId, 1);
                 }
@@ -174,15 +174,15 @@ namespace TelroDor
                 Debug.LogError("武器越界！！！！");
             }
         }
-        public bool HasEquipId(int WeaponId)
+        public bool HasEquipId(int equipID)
         {
-            return _playerEquip.ContainsKey(WeaponId);
+            return _playerEquip.ContainsKey(equipID);
         }
 
-        public int GetEquipLevel(int WeaponId)
+        public int GetEquipLevel(int equipID)
         {
             int level;
-            if (_playerEquip.TryGetValue(WeaponId, out level))
+            if (_playerEquip.TryGetValue(equipID, out level))
             {
                 return level;
             }
