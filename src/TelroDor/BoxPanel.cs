@@ -303,8 +303,7 @@ namespace TelroDor
                     return;
                 }
                 int poolId = RecursiveGetPool(_boxId, playerToolClass); 
-                List<ToolData> playerCanTools = new List<ToolData>();
-                GetPlayerDrawPool(poolId, out playerCanTools); 
+                GetPlayerDrawPool(poolId, out List<ToolData> playerCanTools); 
                 
                 ToolData tempTool = LuckyDraw(playerCanTools);
                 if (tempTool.ToolClass == 1)

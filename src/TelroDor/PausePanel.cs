@@ -392,7 +392,7 @@ namespace TelroDor
                 else if (fieldName[i] == "Recovery")
                 {
                     // Rounded to two decimals. For example, 0.456 shows as 0.46.
-                    fieldValue = (float)(Mathf.Round(fieldValue * 100) / 100);
+                    fieldValue = Mathf.Round(fieldValue * 100) / 100;
                     if (fieldValue != 0.0f)
                     {
                         _valueText[i].text = fieldValue.ToString();

@@ -526,9 +526,7 @@ namespace TelroDor
             yield return null;
             for (int i = 0; i < count; i++)
             {
-                GameObject itemEntity = null;
-
-                itemEntity = Instantiate(AchievementEntity, content2);
+                GameObject itemEntity = Instantiate(AchievementEntity, content2);
                 itemEntity.name = i.ToString();
                 itemEntity.SetActive(true);
                 // Every card starts at the last slot's position. When there is more than one card,

@@ -252,7 +252,7 @@ namespace TelroDor
             MelneTec.AdManager.Instance.SendGoldChangeEvent(Global.Instance.GetPlayerGold, 20001);
             // Reports the level change as from Level - 1 to Level, since Level has already been
             // incremented.
-            MelneTec.AdManager.Instance.SendEnhanceEvent(Global.Instance.GetPlayerGold, ((int)_items[_chooseId].TalentID).ToString(), _items[_chooseId].Level - 1, _items[_chooseId].Level);
+            MelneTec.AdManager.Instance.SendEnhanceEvent(Global.Instance.GetPlayerGold, _items[_chooseId].TalentID.ToString(), _items[_chooseId].Level - 1, _items[_chooseId].Level);
             RefreshLevelUp();
         }
         #endregion

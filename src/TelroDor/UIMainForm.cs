@@ -630,7 +630,7 @@ namespace TelroDor
 
         private void OnLoadFailed(string assetName, LoadResourceStatus status, string errorMessage, object userData)
         {
-            Debug.LogError("加载失败+" + assetName);;
+            Debug.LogError("加载失败+" + assetName);
         }
 
         /// <summary>
