@@ -321,7 +321,7 @@ namespace TelroDor
 
         private void OnClickCloseBtn()
         {
-            Game.PlaySound("UI",5);
+            Game.PlaySound("UI",Sound.Close);
             GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OpenGamePanel"),
                 Constant.UIGroupNames.DefaultGroup, true);
             Close(true);

@@ -270,7 +270,7 @@ namespace TelroDor
         {
             _onCloseBtn = true;
             CloseBtn.enabled = false;
-            Game.PlaySound("UI", 5, false);
+            Game.PlaySound("UI", Sound.Close, false);
             //返回开启界面
             GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OpenGamePanel"), Constant.UIGroupNames.DefaultGroup, true);
             // The next form is opened before this one closes, so the UI never sits empty between

@@ -321,7 +321,7 @@ namespace TelroDor
         {
             CloseBtn.enabled = false;
             _onCloseBtn = true;
-            Game.PlaySound("UI", 5, false);
+            Game.PlaySound("UI", Sound.Close, false);
             //返回开启界面
             GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OpenGamePanel"), Constant.UIGroupNames.DefaultGroup, true);
             Close(true);

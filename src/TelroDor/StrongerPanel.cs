@@ -259,7 +259,7 @@ namespace TelroDor
         #region 按钮监听
         private void OnclickCloseBtn()
         {
-            Game.PlaySound("UI", 5, false);
+            Game.PlaySound("UI", Sound.Close, false);
             GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OpenGamePanel"), Constant.UIGroupNames.DefaultGroup, true);
             Close(true);
         }
