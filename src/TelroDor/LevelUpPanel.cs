@@ -123,17 +123,17 @@ namespace TelroDor
 			}
 			_player=scene.GetPlayer();
 			var dataTableItmeBase=GameEntry.DataTable.GetDataTable<TBItemBase>();
-			// Seeds the gold and consumable entries as a fallback pool. Money's running total is
-			// stored cumulatively on top of gold's weight.
-			var gold=new ToolData();
-			gold.ID=dataTableItmeBase.GetDataRow(60004).Id;
-			gold.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60004).Rarity);
-			gold.AddToolWeight=gold.ToolWeight;
+			// Seeds the chicken and money entries as a fallback pool. Money's running total is
+			// stored cumulatively on top of the chicken's weight.
+			var chicken=new ToolData();
+			chicken.ID=dataTableItmeBase.GetDataRow(60004).Id;
+			chicken.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60004).Rarity);
+			chicken.AddToolWeight=chicken.ToolWeight;
 			var money=new ToolData();
 			money.ID=dataTableItmeBase.GetDataRow(60006).Id;
 			money.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60006).Rarity);
-			money.AddToolWeight=money.ToolWeight+gold.ToolWeight;
-			_chickenAndGold.Add(gold);
+			money.AddToolWeight=money.ToolWeight+chicken.ToolWeight;
+			_chickenAndGold.Add(chicken);
 			_chickenAndGold.Add(money);
 			RefreshToolData();	
 			RefreshAttribute();		
@@ -443,11 +443,11 @@ namespace TelroDor
 		/// </summary>
 		private void RefreshToolData()
 		{
-			var luck=UnityEngine.Random.Range(0f,1f);
+			var roll=UnityEngine.Random.Range(0f,1f);
 			// The chance of a fourth card is 1 - 1/Luck. With Luck 1 this is 0, and with Luck 2 it
 			// is 0.5.
-			var random=1f-1f/_player.GetAttributeFieldValue("Luck");
-			bool haveTreasureFive=luck<random;
+			var fourthCardChance=1f-1f/_player.GetAttributeFieldValue("Luck");
+			bool haveTreasureFive=roll<fourthCardChance;
 			int count=0;
 			if(haveTreasureFive)
 			{
@@ -501,21 +501,21 @@ namespace TelroDor
 				}
 			}
 			List<ToolData> tools=new List<ToolData>();
-			// With six weapons and six equips all at max level, only gold and the consumable
-			// remain. Their totals are cumulative, so money's total is money's rarity plus gold's
-			// rarity.
+			// With six weapons and six equips all at max level, only the chicken and money
+			// remain. Their totals are cumulative, so money's total is money's rarity plus the
+			// chicken's rarity.
 			if(toolWeightHas.Count==0&&playerWeapon.Count>=6&&playerEquip.Count>=6)
 			{
 				var dataTableItmeBase=GameEntry.DataTable.GetDataTable<TBItemBase>();
-				var gold=new ToolData();
-				gold.ID=dataTableItmeBase.GetDataRow(60004).Id;
-				gold.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60004).Rarity);
-				gold.AddToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60004).Rarity);
+				var chicken=new ToolData();
+				chicken.ID=dataTableItmeBase.GetDataRow(60004).Id;
+				chicken.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60004).Rarity);
+				chicken.AddToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60004).Rarity);
 				var money=new ToolData();
 				money.ID=dataTableItmeBase.GetDataRow(60006).Id;
 				money.ToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60006).Rarity);
-				money.AddToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60006).Rarity)+gold.ToolWeight;
-				tools.Add(gold);
+				money.AddToolWeight=int.Parse(dataTableItmeBase.GetDataRow(60006).Rarity)+chicken.ToolWeight;
+				tools.Add(chicken);
 				tools.Add(money);
 			}
 			else if(playerWeapon.Count>=6&&playerEquip.Count>=6)
@@ -1046,19 +1046,19 @@ namespace TelroDor
 						}
 					}
 					var toolId=WeightChooseID(tools,10);
-					int tempTool=0;
-					// Searches from the end for the chosen ID; when nothing matches, tempTool
+					int toolIndex=0;
+					// Searches from the end for the chosen ID; when nothing matches, toolIndex
 					// stays 0 and the first entry is removed.
 					for(int i=tools.Count-1;i>=0;i--)
 					{
 						if(toolId==tools[i].ID)
 						{
-							tempTool=i;
+							toolIndex=i;
 							toolId=tools[i].ID;
 							break;
 						}
 					}
-					tools.RemoveAt(tempTool);
+					tools.RemoveAt(toolIndex);
 					// The caller gets back the same list with the drawn entry removed, and passes
 					// it to the next draw.
 					tempTools=tools;
@@ -1105,7 +1105,7 @@ namespace TelroDor
 			// in [0, last total) falls to the first entry whose total is not below it. Example:
 			// weights 10, 20, 30 give totals 10, 30, 60; a roll of 25 exceeds 10, so the entry at
 			// index 1 is chosen. Random.Range with ints excludes the upper bound.
-			var count= UnityEngine.Random.Range(0,toolWeight[toolWeight.Count-1].AddToolWeight);
+			var roll= UnityEngine.Random.Range(0,toolWeight[toolWeight.Count-1].AddToolWeight);
 			// The scan runs from the last entry down; index 0 is assigned first as the fallback
 			// and kept when no earlier total is below the roll.
 			for(int i=toolWeight.Count-1;i>=0;i--)
@@ -1114,19 +1114,19 @@ namespace TelroDor
 				{
 					toolId=toolWeight[i].ID;
 				}
-				if(count>toolWeight[i].AddToolWeight)
+				if(roll>toolWeight[i].AddToolWeight)
 				{
-					var temToolId=i+1;
+					var nextIndex=i+1;
 					// Clamps to the last entry so a roll above the next-to-last total still lands
 					// inside the list.
-					if(temToolId>=toolWeight.Count)
+					if(nextIndex>=toolWeight.Count)
 					{
-						temToolId=toolWeight.Count-1;
-						toolId=toolWeight[temToolId].ID;
+						nextIndex=toolWeight.Count-1;
+						toolId=toolWeight[nextIndex].ID;
 						break;
 
 					}
-					toolId=toolWeight[temToolId].ID;
+					toolId=toolWeight[nextIndex].ID;
 					break;
 				}
 			}			
