@@ -100,22 +100,22 @@ namespace TelroDor
                 Debug.LogError("GetToolPanel LoadContent Node is null");
                 return;
             }
-            Sprite ss = null;
+            Sprite sprite = null;
             // Atlas assets can come back as a Texture2D or as a Sprite. A texture is wrapped in a
             // sprite that covers the whole image, with its pivot at the centre.
             if (asset as Texture2D)
             {
                 Texture2D tempTexture = (Texture2D)asset;
-                 ss = Sprite.Create(tempTexture, new Rect(0, 0, tempTexture.width, tempTexture.height), new Vector2(0.5f, 0.5f));
-                 ss.name = tempTexture.name;
+                 sprite = Sprite.Create(tempTexture, new Rect(0, 0, tempTexture.width, tempTexture.height), new Vector2(0.5f, 0.5f));
+                 sprite.name = tempTexture.name;
             }
             else if (asset as Sprite)
             {
-                ss = (Sprite)asset;
+                sprite = (Sprite)asset;
             }
-            if (ss!= null)
+            if (sprite!= null)
             {
-                loadContent.Node.sprite = ss;
+                loadContent.Node.sprite = sprite;
                 // SetNativeSize resizes the Image to the sprite's pixel size. The scale is applied
                 // after that, so it multiplies the native size.
                 loadContent.Node.SetNativeSize();
@@ -124,7 +124,7 @@ namespace TelroDor
                 // so only the first sprite to arrive is cached.
                 if (!Global.Instance.LoadedImage.ContainsKey(loadContent.Name))
                 {
-                    Global.Instance.LoadedImage.Add(loadContent.Name,ss);
+                    Global.Instance.LoadedImage.Add(loadContent.Name,sprite);
                 }
             }
             else

@@ -140,9 +140,9 @@ namespace TelroDor
             // asset is used as is.
             if (asset as Texture2D)
             {
-                var temp = (Texture2D)asset;
-                tempSprite = Sprite.Create(temp, new Rect(0, 0, temp.width, temp.height), new Vector2(0.5f, 0.5f));
-                tempSprite.name = temp.name;
+                var texture = (Texture2D)asset;
+                tempSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                tempSprite.name = texture.name;
             }
             else if (asset as Sprite)
             {
@@ -211,58 +211,59 @@ namespace TelroDor
                 entity.SetActive(true);
                 
                 
-                CollectionData tempAll=new CollectionData();
-                tempAll.ItemEntity=entity;
-                tempAll.ItemBtn=btn;
-                tempAll.Icon=tempIcon;
-                tempAll.NoHaveEntity = noHaveEntity;
-                tempAll.ChooseEntity = chooseEntity;
+                CollectionData collectionData=new CollectionData();
+                collectionData.ItemEntity=entity;
+                collectionData.ItemBtn=btn;
+                collectionData.Icon=tempIcon;
+                collectionData.NoHaveEntity = noHaveEntity;
+                collectionData.ChooseEntity = chooseEntity;
                 // RequireTarget is a '|' separated list of integer ids; a non-numeric part makes
                 // int.Parse throw.
                 string[] TID = _collects[i].RequireTarget.Split('|');
                 for (int j = 0; j < TID.Length; j++)
                 {
-                    tempAll.Tid.Add(int.Parse(TID[j]));
+                    collectionData.Tid.Add(int.Parse(TID[j]));
                 }
-                tempAll.Dec1 = _collects[i].Name;
-                tempAll.Dec2 = _collects[i].Describe;
-                tempAll.IconName = _collects[i].Icon;
+                collectionData.Dec1 = _collects[i].Name;
+                collectionData.Dec2 = _collects[i].Describe;
+                collectionData.IconName = _collects[i].Icon;
                 // Overwrites the 1000 default with the entry's position, which OnClickItemBtn
                 // compares.
-                tempAll.Idex = i;
-                tempAll.ChooseEntity.SetActive(false);
+                collectionData.Idex = i;
+                collectionData.ChooseEntity.SetActive(false);
                 bool isHave = false;
-                for (int j = 0; j < tempAll.Tid.Count; j++)
+                for (int j = 0; j < collectionData.Tid.Count; j++)
                 {
-                    if (Global.Instance.HasDropsID(tempAll.Tid[j]))
+                    if (Global.Instance.HasDropsID(collectionData.Tid[j]))
                     {
                         isHave = true;
                         break;
                     }
                 }
-                tempAll.IsHave = isHave;
+                collectionData.IsHave = isHave;
                 if (isHave)
                 {
                     NowCount++;
-                    tempAll.Icon.gameObject.SetActive(true);
-                    tempAll.NoHaveEntity.SetActive(false);
-                    string iconName = tempAll.IconName;
+                    collectionData.Icon.gameObject.SetActive(true);
+                    collectionData.NoHaveEntity.SetActive(false);
+                    string iconName = collectionData.IconName;
                     string loadPath = "Public/" + iconName;
                     // List icons are shown at 0.8 scale; the detail icon uses 1.0.
-                    LoadImage(tempAll.Icon, loadPath ,iconName, new Vector3(0.8f,0.8f,0.8f));
+                    LoadImage(collectionData.Icon, loadPath ,iconName, new Vector3(0.8f,0.8f,0.8f));
                 }
                 else
                 {
-                    tempAll.Icon.gameObject.SetActive(false);
-                    tempAll.NoHaveEntity.SetActive(true);
+                    collectionData.Icon.gameObject.SetActive(false);
+                    collectionData.NoHaveEntity.SetActive(true);
                 }
                 
                 
                 
-                // tempAll is declared inside the loop, so each listener captures its own entry.
-                tempAll.ItemBtn.onClick.AddListener(()=>
+                // collectionData is declared inside the loop, so each listener captures its own
+                // entry.
+                collectionData.ItemBtn.onClick.AddListener(()=>
                 {
-                    OnClickItemBtn(tempAll);     
+                    OnClickItemBtn(collectionData);     
                 });
                 
                 
@@ -272,7 +273,7 @@ namespace TelroDor
                 
                 
                 
-                _collections.Add(tempAll);
+                _collections.Add(collectionData);
             }
             // Selects the first entry so the detail pane is filled on open; this needs at least
             // one row of Type 1 to 3.

@@ -115,9 +115,9 @@ namespace TelroDor
             // are used directly.
             if (asset as Texture2D)
             {
-                var temp = (Texture2D)asset;
-                tempSprite = Sprite.Create(temp, new Rect(0, 0, temp.width, temp.height), new Vector2(0.5f, 0.5f));
-                tempSprite.name = temp.name;
+                var texture = (Texture2D)asset;
+                tempSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                tempSprite.name = texture.name;
             }
             else if (asset as Sprite)
             {

@@ -100,24 +100,24 @@ namespace TelroDor
             // true event.
             GameEntry.Event.Fire(this, CanOpenPanelEventArgs.Create(false));
             // The key is a weapon id in the TBWeaponBase table, and the value is the level shown.
-            Dictionary<int, int> temp = NowGameData.Instance.GetPlayerWeapon();
+            Dictionary<int, int> playerWeapons = NowGameData.Instance.GetPlayerWeapon();
             IDataTable<TBWeaponBase> dataTableWeapon = GameEntry.DataTable.GetDataTable<TBWeaponBase>();
-            foreach (KeyValuePair<int, int> item in temp)
+            foreach (KeyValuePair<int, int> item in playerWeapons)
             {
                 // One row is made per weapon on each open, and OnClose destroys them, so reopening
                 // does not stack rows.
-                GameObject o = Instantiate(SkillEntity, SkillContent.transform);
-                Text level = o.transform.Find("Text").GetComponent<Text>();
-                Image image = o.transform.Find("Icon").GetComponent<Image>();
+                GameObject skillEntity = Instantiate(SkillEntity, SkillContent.transform);
+                Text level = skillEntity.transform.Find("Text").GetComponent<Text>();
+                Image image = skillEntity.transform.Find("Icon").GetComponent<Image>();
                 string icon = dataTableWeapon.GetDataRow(item.Key).Icon;
                 string path = "Public/" + icon;
                 // The icon name is the cache key, and the "Public/" path is used only when the
                 // icon has not been cached yet.
                 LoadImage(image, path, icon);
                 level.text = item.Value.ToString();
-                o.SetActive(true);
+                skillEntity.SetActive(true);
                 SkillShow show = new SkillShow();
-                show.SKillEntity = o;
+                show.SKillEntity = skillEntity;
                 show.SkillImage = image;
                 show.Level = level;
                 _skills.Add(show);

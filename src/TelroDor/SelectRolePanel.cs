@@ -463,9 +463,9 @@ namespace TelroDor
             Dictionary<string, Sprite> loadedImages = Global.Instance.LoadedImage;
             if (loadedImages.ContainsKey(resourceName))
             {
-                Sprite selectEntity;
-                loadedImages.TryGetValue(resourceName, out selectEntity);               
-                node.sprite = selectEntity;
+                Sprite sprite;
+                loadedImages.TryGetValue(resourceName, out sprite);               
+                node.sprite = sprite;
                 node.SetNativeSize();
                 node.transform.localScale = iconScale;               
                 return;

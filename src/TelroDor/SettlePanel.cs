@@ -71,9 +71,9 @@ namespace TelroDor
                 Image icon = itemEntity.transform.Find("Image").GetComponent<Image>();
                 Text weaponLevel = itemEntity.transform.Find("Text").GetComponent<Text>();
                 itemEntity.SetActive(true);
-                string key = weaponTable.GetDataRow(kv.Key).Icon;
-                string value = "Public/" + key;
-                LoadImage(icon, value, key, new Vector3(0.5f, 0.5f, 0.5f));
+                string iconName = weaponTable.GetDataRow(kv.Key).Icon;
+                string loadPath = "Public/" + iconName;
+                LoadImage(icon, loadPath, iconName, new Vector3(0.5f, 0.5f, 0.5f));
                 weaponLevel.text = kv.Value.ToString();
 
                 SkillShow weaponShow = new SkillShow();
@@ -181,9 +181,9 @@ namespace TelroDor
             // Global.LoadedImage and reused by LoadImage.
             if (asset as Texture2D)
             {
-                Texture2D temp = (Texture2D)asset;
-                tempSprite = Sprite.Create(temp, new Rect(0, 0, temp.width, temp.height), new Vector2(0.5f, 0.5f));
-                tempSprite.name = temp.name;
+                Texture2D texture = (Texture2D)asset;
+                tempSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                tempSprite.name = texture.name;
             }
             else if (asset as Sprite)
             {
@@ -415,9 +415,9 @@ namespace TelroDor
                 Text weaponLevel = itemEntity.transform.Find("Text").GetComponent<Text>();
                 itemEntity.SetActive(true);
                 weaponLevel.gameObject.SetActive(false);
-                string key = achieveTable.GetDataRow(_unlockAchievements[i]).Icon;
-                string value = "Public/" + key;
-                LoadImage(icon, value, key, new Vector3(0.3f, 0.3f, 0.3f));
+                string iconName = achieveTable.GetDataRow(_unlockAchievements[i]).Icon;
+                string loadPath = "Public/" + iconName;
+                LoadImage(icon, loadPath, iconName, new Vector3(0.3f, 0.3f, 0.3f));
                 SkillShow weaponShow = new SkillShow();
                 weaponShow.SKillEntity = itemEntity;
                 weaponShow.SkillImage = icon;
@@ -537,17 +537,17 @@ namespace TelroDor
                 Text decText = itemEntity.transform.Find("Dec/DecButtomBg/Text").GetComponent<Text>();
                 GameObject light = itemEntity.transform.Find("Light").gameObject;
 
-                ShowAchieveData m = new ShowAchieveData();
-                m.ItemEntity = itemEntity;
-                m.Icon = icon;
-                m.Dec = decText;
-                m.Light = light;
+                ShowAchieveData achieveData = new ShowAchieveData();
+                achieveData.ItemEntity = itemEntity;
+                achieveData.Icon = icon;
+                achieveData.Dec = decText;
+                achieveData.Light = light;
                 TBAchievement data = achievement.GetDataRow(_unlockAchievements[i]);
-                string key = data.Icon;
-                string value = "Public/" + key;
-                LoadImage(icon, value, key, new Vector3(1f, 1f, 1f));
+                string iconName = data.Icon;
+                string loadPath = "Public/" + iconName;
+                LoadImage(icon, loadPath, iconName, new Vector3(1f, 1f, 1f));
                 decText.text = data.Name;
-                _list.Add(m);
+                _list.Add(achieveData);
                 if (count > 1)
                 {
                     itemEntity.transform.DOMove(AchieveContent.GetChild(i).position, 0.2f);
@@ -570,9 +570,9 @@ namespace TelroDor
             // userData.
             if (loadedImage.ContainsKey(resourceName))
             {
-                Sprite value;
-                loadedImage.TryGetValue(resourceName, out value);
-                node.sprite = value;
+                Sprite sprite;
+                loadedImage.TryGetValue(resourceName, out sprite);
+                node.sprite = sprite;
                 node.SetNativeSize();
                 node.transform.localScale = iconScale;
                 return;

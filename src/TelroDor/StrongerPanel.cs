@@ -111,9 +111,9 @@ namespace TelroDor
                 //设置等级展示
                 for (int j = 0; j < mes.Cost.Length; j++)
                 {
-                    GameObject tempObj=Instantiate(noHave, noHave.transform.parent);
-                    GameObject have= tempObj.transform.Find("Have").gameObject;
-                    tempObj.SetActive(true);
+                    GameObject levelSlot=Instantiate(noHave, noHave.transform.parent);
+                    GameObject have= levelSlot.transform.Find("Have").gameObject;
+                    levelSlot.SetActive(true);
                     have.SetActive(false);
                     mes.signs.Add(have);
                 }
