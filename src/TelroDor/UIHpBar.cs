@@ -18,7 +18,7 @@ namespace TelroDor
         public Text HpText;
 
         private float _maxHp;
-        private float _cutHP;
+        private float _curHp;
         private SPool _pool;//伤害文本对象池
         private Camera _mainCamera;
         private Camera _UICamere;//UI摄像机
@@ -54,10 +54,10 @@ namespace TelroDor
                 if(_refreshTime>0.2f)
                 {
                     _maxHp = _player.GetAttributeFieldValue("MaxHp");
-                    _cutHP = _player.CurHp;
+                    _curHp = _player.CurHp;
                     // A MaxHp of 0 would give an infinite or NaN slider value.
-                    HpSlider.value = _cutHP / _maxHp;
-                    HpText.text = _cutHP.ToString() + ":" + _maxHp.ToString();
+                    HpSlider.value = _curHp / _maxHp;
+                    HpText.text = _curHp.ToString() + ":" + _maxHp.ToString();
                     _refreshTime = 0;
                 }
                 // Projects the player's world anchor through the scene camera, then into this

@@ -257,19 +257,19 @@ namespace TelroDor
             
             for (int i = 0; i <6; i++)
             {
-                GameObject c = Instantiate(WeaponItem, WeaponContent.transform);
-                Image Icon = c.transform.Find("Image").GetComponent<Image>();
-                Text Level = c.transform.Find("Text").GetComponent<Text>();
-                Text LvBg = c.transform.Find("Image/Text").GetComponent<Text>();
+                GameObject toolEntity = Instantiate(WeaponItem, WeaponContent.transform);
+                Image Icon = toolEntity.transform.Find("Image").GetComponent<Image>();
+                Text levelText = toolEntity.transform.Find("Text").GetComponent<Text>();
+                Text LvBg = toolEntity.transform.Find("Image/Text").GetComponent<Text>();
 
-                c.SetActive(true);
+                toolEntity.SetActive(true);
                 Icon.gameObject.SetActive(false);
 
                 MainToolData mainToolData = new MainToolData();
-                mainToolData.ToolEntity = c;
+                mainToolData.ToolEntity = toolEntity;
                 mainToolData.Icon = Icon;
                 mainToolData.isAdd = true;
-                mainToolData.LevelText = Level;
+                mainToolData.LevelText = levelText;
                 _playerTool.Add(mainToolData);
 
 
@@ -278,18 +278,18 @@ namespace TelroDor
             for (int j = 0; j <6; j++)
             {
 
-                GameObject c = Instantiate(GiftsItem, GiftContent.transform);
-                Image Icon = c.transform.Find("Image").GetComponent<Image>();
-                Text Level = c.transform.Find("Text").GetComponent<Text>();
-                Text LvBg = c.transform.Find("Image/Text").GetComponent<Text>();
-                c.SetActive(true);
+                GameObject toolEntity = Instantiate(GiftsItem, GiftContent.transform);
+                Image Icon = toolEntity.transform.Find("Image").GetComponent<Image>();
+                Text levelText = toolEntity.transform.Find("Text").GetComponent<Text>();
+                Text LvBg = toolEntity.transform.Find("Image/Text").GetComponent<Text>();
+                toolEntity.SetActive(true);
                 Icon.gameObject.SetActive(false);
 
                 MainToolData mainToolData = new MainToolData();
-                mainToolData.ToolEntity = c;
+                mainToolData.ToolEntity = toolEntity;
                 mainToolData.Icon = Icon;
                 mainToolData.isAdd = true;
-                mainToolData.LevelText = Level;
+                mainToolData.LevelText = levelText;
                 _playerTool.Add(mainToolData);
             }
 
@@ -597,9 +597,9 @@ namespace TelroDor
 
             if (asset as Texture2D)
             {
-                Texture2D tempItem = (Texture2D)asset;
-                tempSprite = Sprite.Create(tempItem, new Rect(0.0f, 0.0f, tempItem.width, tempItem.height), new Vector2(0.5f, 0.5f));
-                tempSprite.name = tempItem.name;
+                Texture2D texture = (Texture2D)asset;
+                tempSprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                tempSprite.name = texture.name;
             }
             else if (asset as Sprite)
             {
@@ -785,14 +785,14 @@ namespace TelroDor
                 }
                 else if (playerGettools[i].ToolClass == 3 && playerGettools[i].Tid != 60004)
                 {
-                    TBItemBase temp=itemTempTable.GetDataRow(playerGettools[i].Tid);
-                    if(temp== null)
+                    TBItemBase item=itemTempTable.GetDataRow(playerGettools[i].Tid);
+                    if(item== null)
                     {
                         Debug.LogError(playerGettools[i].Tid);
                         // Returns from the whole method, so tools later in the list are skipped.
                         return;
                     }
-                    RefreshGoldCountEff(int.Parse(temp.BonusValue));
+                    RefreshGoldCountEff(int.Parse(item.BonusValue));
                 }
                 else
                 {
@@ -857,8 +857,8 @@ namespace TelroDor
             if (_signsList.Count > boxTargetPos.Count)
             {
                 var dif = _signsList.Count - boxTargetPos.Count;
-                var c = _signsList.Count;
-                for (int i = c - 1; i >= c - dif; i--)
+                var count = _signsList.Count;
+                for (int i = count - 1; i >= count - dif; i--)
                 {
                     Destroy(_signsList[i].gameObject);
                     _signsList.RemoveAt(i);
@@ -869,9 +869,9 @@ namespace TelroDor
                 var dif = boxTargetPos.Count- _signsList.Count;
                 for (int i = 0; i < dif; i++)
                 {
-                    GameObject temp = Instantiate(SignDirect, SignsContent.transform);
-                    temp.SetActive(true);
-                    _signsList.Add(temp);
+                    GameObject sign = Instantiate(SignDirect, SignsContent.transform);
+                    sign.SetActive(true);
+                    _signsList.Add(sign);
                 }
             }
 
@@ -890,19 +890,19 @@ namespace TelroDor
                     continue;
                 }
 
-                Vector2 vector2;
+                Vector2 signPos;
                 Vector2 normalized;
                 Vector3 playerPos = _player.GetRoot().position;
                 // The direction is taken in world space and assumes the world X/Y plane lines up
                 // with the screen. Depth is dropped.
-                Vector3 temp = (boxTargetPos[i] - playerPos).normalized;
+                Vector3 direction = (boxTargetPos[i] - playerPos).normalized;
                 Vector2 playerScreenPos = Camera.main.WorldToScreenPoint(playerPos);
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(SignsContent.GetComponent<RectTransform>(), playerScreenPos, _uiCamera, out vector2);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(SignsContent.GetComponent<RectTransform>(), playerScreenPos, _uiCamera, out signPos);
 
-                normalized.x = temp.x;
-                normalized.y = temp.y;
-                vector2 += normalized.normalized * min_radius;
-                _signsList[i].GetComponent<RectTransform>().anchoredPosition = vector2;
+                normalized.x = direction.x;
+                normalized.y = direction.y;
+                signPos += normalized.normalized * min_radius;
+                _signsList[i].GetComponent<RectTransform>().anchoredPosition = signPos;
                 if (normalized.y>=0)
                 {
                     // Turns the direction into a z rotation. For example, straight up (0,1) gives
@@ -1103,8 +1103,8 @@ namespace TelroDor
         /// </summary>
         void OpenPanel(object sender, GameEventArgs e)
         {
-            var temp=e as CanOpenPanelEventArgs;
-            _isMove = temp.CanMove;
+            var args=e as CanOpenPanelEventArgs;
+            _isMove = args.CanMove;
             if (!_isMove)
             {
                 if (!_isPlayerSoundOver)
@@ -1131,13 +1131,13 @@ namespace TelroDor
         private void DebugMessage()
         {
 
-            Dictionary<int,int> tempW = NowGameData.Instance.GetPlayerWeapon();
-            Dictionary<int, int> tmepE = NowGameData.Instance.GetPlayerEquip();
-            foreach (var kv in tempW)
+            Dictionary<int,int> weapons = NowGameData.Instance.GetPlayerWeapon();
+            Dictionary<int, int> equips = NowGameData.Instance.GetPlayerEquip();
+            foreach (var kv in weapons)
             {
                 Debug.Log("当前武器是："+kv.Key.ToString()+ ", 等级为："+kv.Value.ToString());
             }
-            foreach (var kv in tmepE)
+            foreach (var kv in equips)
             {
                 Debug.Log("当前装备是：" + kv.Key.ToString() + ", 等级为：" + kv.Value.ToString());
             }
@@ -1180,13 +1180,13 @@ namespace TelroDor
         /// </summary>
         private void AddBoxs()
         {
-            DropItem temp=_game.GetScene().GetDropItem()[60013].Spawn().GetOrAddComponent<DropItem>();
-            temp.enabled = true;
-            temp.Tid = 60013;
+            DropItem drop=_game.GetScene().GetDropItem()[60013].Spawn().GetOrAddComponent<DropItem>();
+            drop.enabled = true;
+            drop.Tid = 60013;
             Vector3 startPos = new Vector3(_player.GetRoot().position.x+5, _player.GetRoot().position.y+5);
-            temp.StartPos = startPos;
-            temp.value = 1;
-            temp.InitData();
+            drop.StartPos = startPos;
+            drop.value = 1;
+            drop.InitData();
             _box.Add(startPos);
         }
 
