@@ -207,18 +207,18 @@ namespace TelroDor
                     LoadButtonImage(2, ad.ButtonIcon);
                     
                     //根据模型ID加载成就Icon
-                    var tempMode = dataTable.GetDataRow(pair.Key);
-                    string iconString = tempMode.Icon;
-                    string tempString = "Public/" + iconString;
-                    LoadImage(ad.Icon,tempString,iconString,Vector3.one);
-                    ad.DecButtom.text = tempMode.Name;
-                    ad.DecTop.text = "已解锁"+tempMode.Describe;
+                    var achievement = dataTable.GetDataRow(pair.Key);
+                    string iconString = achievement.Icon;
+                    string loadPath = "Public/" + iconString;
+                    LoadImage(ad.Icon,loadPath,iconString,Vector3.one);
+                    ad.DecButtom.text = achievement.Name;
+                    ad.DecTop.text = "已解锁"+achievement.Describe;
                     
-                    // tempMode and ad are declared inside the loop body, so each listener captures
-                    // its own row and its own table entry.
+                    // achievement and ad are declared inside the loop body, so each listener
+                    // captures its own row and its own table entry.
                     ad.GetButton.onClick.AddListener(() =>
                     {
-                        OnClickItemButton(tempMode, ad);
+                        OnClickItemButton(achievement, ad);
                     });
                     _achivevments.Add(ad);
                 }
@@ -271,8 +271,8 @@ namespace TelroDor
                     
                     //根据模型ID加载成就Icon
                     string iconString = tbArray[i].Icon;
-                    string tempString = "Public/" + iconString;
-                    LoadImage(ad.Icon,tempString,iconString,Vector3.one);
+                    string loadPath = "Public/" + iconString;
+                    LoadImage(ad.Icon,loadPath,iconString,Vector3.one);
                     LoadButtonImage(5, ad.LockImage);
                     //绑定按钮Icon
                     LoadButtonImage(1, ad.ButtonIcon);
@@ -321,13 +321,13 @@ namespace TelroDor
                     //绑定按钮Icon
                     LoadButtonImage(3, ad.ButtonIcon);
                     //根据模型ID加载成就Icon
-                    var tempMode = dataTable.GetDataRow(pair.Key);
+                    var achievement = dataTable.GetDataRow(pair.Key);
                     
-                    string iconString = tempMode.Icon;
-                    string tempString = "Public/" + iconString;
-                    LoadImage(ad.Icon,tempString,iconString,Vector3.one);
-                    ad.DecButtom.text = tempMode.Name;
-                    ad.DecTop.text = "已解锁"+tempMode.Describe;
+                    string iconString = achievement.Icon;
+                    string loadPath = "Public/" + iconString;
+                    LoadImage(ad.Icon,loadPath,iconString,Vector3.one);
+                    ad.DecButtom.text = achievement.Name;
+                    ad.DecTop.text = "已解锁"+achievement.Describe;
                     
                     _achivevments.Add(ad);
                 }
@@ -433,40 +433,40 @@ namespace TelroDor
             if (id==1)
             {
                 string iconString = "achievement_unfinish";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
 
             if (id==2)
             {
                 string iconString = "achievement_btnget";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
 
             if (id==3)
             {
                 string iconString = "achievement_finish";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
 
             if (id == 4)
             {
                 string iconString = "achievement_unlock";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
 
             if (id==5)
             {
                 string iconString = "achievement_lock";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
         }
