@@ -358,7 +358,6 @@ namespace TelroDor
                     Destroy(_itemEntitys[i].ItemEntity);
                 }
                 _itemEntitys.Clear();
-                _itemEntitys.Clear();
             }
         }
 

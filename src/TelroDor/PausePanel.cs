@@ -77,8 +77,6 @@ namespace TelroDor
             ContinueBtn.onClick.AddListener(OnClickContinue);
             MusicBtn.onClick.AddListener(OnClickMusic);
             EffectBtn.onClick.AddListener(OnClickEffect);
-            // Creates the list again, which leaves it empty just as the earlier line did.
-            _skills = new List<SkillShow>();
         }
 
         protected override void OnOpen(object userData)
