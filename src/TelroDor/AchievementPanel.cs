@@ -100,22 +100,22 @@ namespace TelroDor
                 Debug.LogError("GetToolPanel LoadContent Node is null");
                 return;
             }
-            Sprite ss = null;
+            Sprite sprite = null;
             // Atlas assets can come back as a Texture2D or as a Sprite. A texture is wrapped in a
             // sprite that covers the whole image, with its pivot at the centre.
             if (asset as Texture2D)
             {
                 Texture2D tempTexture = (Texture2D)asset;
-                 ss = Sprite.Create(tempTexture, new Rect(0, 0, tempTexture.width, tempTexture.height), new Vector2(0.5f, 0.5f));
-                 ss.name = tempTexture.name;
+                 sprite = Sprite.Create(tempTexture, new Rect(0, 0, tempTexture.width, tempTexture.height), new Vector2(0.5f, 0.5f));
+                 sprite.name = tempTexture.name;
             }
             else if (asset as Sprite)
             {
-                ss = (Sprite)asset;
+                sprite = (Sprite)asset;
             }
-            if (ss!= null)
+            if (sprite!= null)
             {
-                loadContent.Node.sprite = ss;
+                loadContent.Node.sprite = sprite;
                 // SetNativeSize resizes the Image to the sprite's pixel size. The scale is applied
                 // after that, so it multiplies the native size.
                 loadContent.Node.SetNativeSize();
@@ -124,7 +124,7 @@ namespace TelroDor
                 // so only the first sprite to arrive is cached.
                 if (!Global.Instance.LoadedImage.ContainsKey(loadContent.Name))
                 {
-                    Global.Instance.LoadedImage.Add(loadContent.Name,ss);
+                    Global.Instance.LoadedImage.Add(loadContent.Name,sprite);
                 }
             }
             else
@@ -207,18 +207,18 @@ namespace TelroDor
                     LoadButtonImage(2, ad.ButtonIcon);
                     
                     //根据模型ID加载成就Icon
-                    var tempMode = dataTable.GetDataRow(pair.Key);
-                    string iconString = tempMode.Icon;
-                    string tempString = "Public/" + iconString;
-                    LoadImage(ad.Icon,tempString,iconString,Vector3.one);
-                    ad.DecButtom.text = tempMode.Name;
-                    ad.DecTop.text = "已解锁"+tempMode.Describe;
+                    var achievement = dataTable.GetDataRow(pair.Key);
+                    string iconString = achievement.Icon;
+                    string loadPath = "Public/" + iconString;
+                    LoadImage(ad.Icon,loadPath,iconString,Vector3.one);
+                    ad.DecButtom.text = achievement.Name;
+                    ad.DecTop.text = "已解锁"+achievement.Describe;
                     
-                    // tempMode and ad are declared inside the loop body, so each listener captures
-                    // its own row and its own table entry.
+                    // achievement and ad are declared inside the loop body, so each listener
+                    // captures its own row and its own table entry.
                     ad.GetButton.onClick.AddListener(() =>
                     {
-                        OnClickItemButton(tempMode, ad);
+                        OnClickItemButton(achievement, ad);
                     });
                     _achivevments.Add(ad);
                 }
@@ -271,8 +271,8 @@ namespace TelroDor
                     
                     //根据模型ID加载成就Icon
                     string iconString = tbArray[i].Icon;
-                    string tempString = "Public/" + iconString;
-                    LoadImage(ad.Icon,tempString,iconString,Vector3.one);
+                    string loadPath = "Public/" + iconString;
+                    LoadImage(ad.Icon,loadPath,iconString,Vector3.one);
                     LoadButtonImage(5, ad.LockImage);
                     //绑定按钮Icon
                     LoadButtonImage(1, ad.ButtonIcon);
@@ -321,13 +321,13 @@ namespace TelroDor
                     //绑定按钮Icon
                     LoadButtonImage(3, ad.ButtonIcon);
                     //根据模型ID加载成就Icon
-                    var tempMode = dataTable.GetDataRow(pair.Key);
+                    var achievement = dataTable.GetDataRow(pair.Key);
                     
-                    string iconString = tempMode.Icon;
-                    string tempString = "Public/" + iconString;
-                    LoadImage(ad.Icon,tempString,iconString,Vector3.one);
-                    ad.DecButtom.text = tempMode.Name;
-                    ad.DecTop.text = "已解锁"+tempMode.Describe;
+                    string iconString = achievement.Icon;
+                    string loadPath = "Public/" + iconString;
+                    LoadImage(ad.Icon,loadPath,iconString,Vector3.one);
+                    ad.DecButtom.text = achievement.Name;
+                    ad.DecTop.text = "已解锁"+achievement.Describe;
                     
                     _achivevments.Add(ad);
                 }
@@ -433,40 +433,40 @@ namespace TelroDor
             if (id==1)
             {
                 string iconString = "achievement_unfinish";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
 
             if (id==2)
             {
                 string iconString = "achievement_btnget";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
 
             if (id==3)
             {
                 string iconString = "achievement_finish";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
 
             if (id == 4)
             {
                 string iconString = "achievement_unlock";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
 
             if (id==5)
             {
                 string iconString = "achievement_lock";
-                string  tempString =  "OpenGamePanel/" + iconString;
-                LoadImage(image,tempString,iconString,Vector3.one);
+                string  loadPath =  "OpenGamePanel/" + iconString;
+                LoadImage(image,loadPath,iconString,Vector3.one);
                 return;
             }
         }

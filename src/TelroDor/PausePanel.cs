@@ -77,8 +77,6 @@ namespace TelroDor
             ContinueBtn.onClick.AddListener(OnClickContinue);
             MusicBtn.onClick.AddListener(OnClickMusic);
             EffectBtn.onClick.AddListener(OnClickEffect);
-            // Creates the list again, which leaves it empty just as the earlier line did.
-            _skills = new List<SkillShow>();
         }
 
         protected override void OnOpen(object userData)
@@ -100,24 +98,24 @@ namespace TelroDor
             // true event.
             GameEntry.Event.Fire(this, CanOpenPanelEventArgs.Create(false));
             // The key is a weapon id in the TBWeaponBase table, and the value is the level shown.
-            Dictionary<int, int> temp = NowGameData.Instance.GetPlayerWeapon();
+            Dictionary<int, int> playerWeapons = NowGameData.Instance.GetPlayerWeapon();
             IDataTable<TBWeaponBase> dataTableWeapon = GameEntry.DataTable.GetDataTable<TBWeaponBase>();
-            foreach (KeyValuePair<int, int> item in temp)
+            foreach (KeyValuePair<int, int> item in playerWeapons)
             {
                 // One row is made per weapon on each open, and OnClose destroys them, so reopening
                 // does not stack rows.
-                GameObject o = Instantiate(SkillEntity, SkillContent.transform);
-                Text level = o.transform.Find("Text").GetComponent<Text>();
-                Image image = o.transform.Find("Icon").GetComponent<Image>();
+                GameObject skillEntity = Instantiate(SkillEntity, SkillContent.transform);
+                Text level = skillEntity.transform.Find("Text").GetComponent<Text>();
+                Image image = skillEntity.transform.Find("Icon").GetComponent<Image>();
                 string icon = dataTableWeapon.GetDataRow(item.Key).Icon;
                 string path = "Public/" + icon;
                 // The icon name is the cache key, and the "Public/" path is used only when the
                 // icon has not been cached yet.
                 LoadImage(image, path, icon);
                 level.text = item.Value.ToString();
-                o.SetActive(true);
+                skillEntity.SetActive(true);
                 SkillShow show = new SkillShow();
-                show.SKillEntity = o;
+                show.SKillEntity = skillEntity;
                 show.SkillImage = image;
                 show.Level = level;
                 _skills.Add(show);
@@ -392,7 +390,7 @@ namespace TelroDor
                 else if (fieldName[i] == "Recovery")
                 {
                     // Rounded to two decimals. For example, 0.456 shows as 0.46.
-                    fieldValue = (float)(Mathf.Round(fieldValue * 100) / 100);
+                    fieldValue = Mathf.Round(fieldValue * 100) / 100;
                     if (fieldValue != 0.0f)
                     {
                         _valueText[i].text = fieldValue.ToString();

@@ -321,7 +321,7 @@ namespace TelroDor
         {
             CloseBtn.enabled = false;
             _onCloseBtn = true;
-            Game.PlaySound("UI", 5, false);
+            Game.PlaySound("UI", Sound.Close, false);
             //返回开启界面
             GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OpenGamePanel"), Constant.UIGroupNames.DefaultGroup, true);
             Close(true);
@@ -463,9 +463,9 @@ namespace TelroDor
             Dictionary<string, Sprite> loadedImages = Global.Instance.LoadedImage;
             if (loadedImages.ContainsKey(resourceName))
             {
-                Sprite selectEntity;
-                loadedImages.TryGetValue(resourceName, out selectEntity);               
-                node.sprite = selectEntity;
+                Sprite sprite;
+                loadedImages.TryGetValue(resourceName, out sprite);               
+                node.sprite = sprite;
                 node.SetNativeSize();
                 node.transform.localScale = iconScale;               
                 return;

@@ -111,9 +111,9 @@ namespace TelroDor
                 //设置等级展示
                 for (int j = 0; j < mes.Cost.Length; j++)
                 {
-                    GameObject tempObj=Instantiate(noHave, noHave.transform.parent);
-                    GameObject have= tempObj.transform.Find("Have").gameObject;
-                    tempObj.SetActive(true);
+                    GameObject levelSlot=Instantiate(noHave, noHave.transform.parent);
+                    GameObject have= levelSlot.transform.Find("Have").gameObject;
+                    levelSlot.SetActive(true);
                     have.SetActive(false);
                     mes.signs.Add(have);
                 }
@@ -252,14 +252,14 @@ namespace TelroDor
             MelneTec.AdManager.Instance.SendGoldChangeEvent(Global.Instance.GetPlayerGold, 20001);
             // Reports the level change as from Level - 1 to Level, since Level has already been
             // incremented.
-            MelneTec.AdManager.Instance.SendEnhanceEvent(Global.Instance.GetPlayerGold, ((int)_items[_chooseId].TalentID).ToString(), _items[_chooseId].Level - 1, _items[_chooseId].Level);
+            MelneTec.AdManager.Instance.SendEnhanceEvent(Global.Instance.GetPlayerGold, _items[_chooseId].TalentID.ToString(), _items[_chooseId].Level - 1, _items[_chooseId].Level);
             RefreshLevelUp();
         }
         #endregion
         #region 按钮监听
         private void OnclickCloseBtn()
         {
-            Game.PlaySound("UI", 5, false);
+            Game.PlaySound("UI", Sound.Close, false);
             GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OpenGamePanel"), Constant.UIGroupNames.DefaultGroup, true);
             Close(true);
         }
